@@ -1,0 +1,54 @@
+// The short text `show` prints for a visible UI component: texts in quotes, [button], [x]/[ ], [slider 0.50],
+// [input "text"], [dropdown "caption" i/n], <sprite NAME>, <texture NAME>; " (disabled)" after a selectable
+// that takes no input. Nothing for disabled components or under a CanvasGroup with alpha 0 or a disabled Canvas.
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Hosting;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class UiDescribe
+    {
+        /// <summary>`show [path]`: each active object (under the path) that shows something, by path.</summary>
+        public static string Show(string path)
+        {
+            var root = path == "" ? null : Player.Find(path);
+            var text = new StringBuilder();
+            foreach (var go in Engine.SceneObjects().Where(g => g.activeInHierarchy && (root == null || g.transform.IsChildOf(root.transform))))
+            {
+                var shown = string.Join(" ", go.GetComponents<Component>().Select(Describe).Where(d => d != null));
+                if (shown != "") text.AppendLine($"{Player.PathOf(go)}: {shown}");
+            }
+            return text.ToString();
+        }
+
+        public static string Describe(Component c)
+        {
+            if (!c || c is Behaviour b && !b.isActiveAndEnabled || Hidden(c.gameObject)) return null;
+            var off = c is Selectable s && !s.IsInteractable() ? " (disabled)" : "";
+            switch (c)
+            {
+                case TMP_Text t: return $"\"{t.text}\"";
+                case Text t: return $"\"{t.text}\"";
+                case Button _: return "[button]" + off;
+                case Toggle t: return (t.isOn ? "[x]" : "[ ]") + off;
+                case Slider sl: return $"[slider {sl.value.ToString("0.00", CultureInfo.InvariantCulture)}]" + off;
+                case TMP_InputField f: return $"[input \"{f.text}\"]" + off;
+                case TMP_Dropdown d: return $"[dropdown \"{Caption(d)}\" {d.value}/{d.options.Count}]" + off;
+                case Image i when i.sprite: return $"<sprite {i.sprite.name}>";
+                case RawImage r when r.texture: return $"<texture {r.texture.name}>";
+                default: return null;
+            }
+        }
+
+        static string Caption(TMP_Dropdown d) =>
+            d.captionText ? d.captionText.text : d.value < d.options.Count ? d.options[d.value].text : "";
+
+        static bool Hidden(GameObject go) =>
+            CanvasGroup.Combined(go).alpha <= 0f || go.GetComponentsInParent<Canvas>(true).Any(canvas => !canvas.enabled);
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the Unity engine's legacy Input class: keyboard, mouse and axes as fed by the host between frames.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        // Mouse buttons are kept as KeyCode.Mouse0 + button, as Unity's GetKey(KeyCode.Mouse0) sees them too.
+        static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>(), Down = new HashSet<KeyCode>(), Up = new HashSet<KeyCode>(), Releasing = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
+        static string _typed = "";
+
+        public static Vector3 mousePosition { get; private set; }
+        public static Vector2 mouseScrollDelta => new Vector2(0f, GetAxis("Mouse ScrollWheel"));
+        public static string inputString => _typed;
+        public static int touchCount => 0;
+        public static bool anyKey => Held.Count > 0;
+        public static bool anyKeyDown => Down.Count > 0;
+
+        public static bool GetKey(KeyCode key) => Held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
+        public static bool GetMouseButton(int button) => Held.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => Down.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => Up.Contains(KeyCode.Mouse0 + button);
+        public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out float v) ? v : 0f;
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+
+        /// <summary>Host only: moves the mouse (pixels, origin bottom left).</summary>
+        public static void SetMousePosition(Vector3 position) => mousePosition = position;
+
+        /// <summary>Host only: sets an axis ("Mouse X", "Horizontal", ...) until set again or ResetAll.</summary>
+        public static void SetAxis(string axisName, float value) => Axes[axisName] = value;
+
+        /// <summary>Host only: holds a mouse button down until ReleaseMouse; GetMouseButtonDown is true during the next frame.</summary>
+        public static void PressMouse(int button) { if (Held.Add(KeyCode.Mouse0 + button)) Down.Add(KeyCode.Mouse0 + button); }
+
+        /// <summary>Host only: lets a mouse button go; GetMouseButtonUp is true during the next frame.</summary>
+        public static void ReleaseMouse(int button) { if (Held.Remove(KeyCode.Mouse0 + button)) Up.Add(KeyCode.Mouse0 + button); }
+
+        /// <summary>Host only: a key stroke. Down and held during the next frame, released (Up) during the frame after.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            Held.Add(key);
+            Down.Add(key);
+            Releasing.Add(key);
+            int c = (int)key;
+            if (key == KeyCode.Return) _typed += "\n";
+            else if (c == 8 || c >= 32 && c < 127) _typed += (char)c;
+        }
+
+        /// <summary>Host only, called by the engine after each frame: clears the one-frame flags and releases pressed keys.</summary>
+        public static void EndFrame()
+        {
+            Down.Clear();
+            Up.Clear();
+            _typed = "";
+            foreach (KeyCode key in Releasing)
+                if (Held.Remove(key)) Up.Add(key);
+            Releasing.Clear();
+        }
+
+        /// <summary>Host only: forgets all input state.</summary>
+        public static void ResetAll()
+        {
+            Held.Clear(); Down.Clear(); Up.Clear(); Releasing.Clear(); Axes.Clear();
+            _typed = "";
+            mousePosition = default;
+        }
+    }
+}
