@@ -24,7 +24,7 @@ namespace Host
             ["standee"] = () => Engine.RegisterScene("standee", () => { }),
             ["npc"] = () => Engine.RegisterScene("npc", () => { }),
             ["designer"] = () => Engine.RegisterScene("designer", () => { }),
-            ["tech"] = () => Engine.RegisterScene("tech", () => { }),
+            ["tech"] = TechScene.Register,
         };
 
         /// <summary>A fresh program start with the given build: engine and game state reset, first scene built.</summary>

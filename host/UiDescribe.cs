@@ -8,6 +8,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Hosting;
 using UnityEngine.UI;
+using VoiceChatRoom;
+using static Host.SceneKit;
 
 namespace Host
 {
@@ -41,6 +43,8 @@ namespace Host
                 case TMP_Dropdown d: return $"[dropdown \"{Caption(d)}\" {d.value}/{d.options.Count}]" + off;
                 case Image i when i.sprite: return $"<sprite {i.sprite.name}>";
                 case RawImage r when r.texture: return $"<texture {r.texture.name}>";
+                case Character ch: return $"[character {ch.GetCurrentLookString()} {Field(typeof(Character), "_state").GetValue(ch)}]";
+                case MeetingRoom _: return "[room]";
                 default: return null;
             }
         }

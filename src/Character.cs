@@ -118,8 +118,6 @@ public class Character : MonoBehaviour, ISimpleInteractableObject
     private Coroutine _stateResetCoroutine;
     private Coroutine _emotionResetCoroutine;
 
-    public CharacterState CurrentState => _state;
-
     private void Awake()
     {
         _navigation = GetComponent<CharacterNavigation>();

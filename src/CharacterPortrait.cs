@@ -68,7 +68,7 @@ public class CharacterPortrait : MonoBehaviour
         // Clothing styles start at 1, so a random shirt, pants or shoes is never left empty.
         lookDefinition.ShirtStyle = Random.Range(1, CharacterLook.AMOUNT_OF_SHIRTSTYLES + 1);
         int color = Random.Range(0, CharacterLook.AMOUNT_OF_CLOTHESTONES);
-        lookDefinition.ShoesTone = color;
+        lookDefinition.ShirtTone = color;
         lookDefinition.PantsStyle = Random.Range(1, CharacterLook.AMOUNT_OF_PANTSSTYLES + 1);
         color = Random.Range(0, CharacterLook.AMOUNT_OF_CLOTHESTONES);
         lookDefinition.PantsTone = color;

@@ -278,7 +278,7 @@ namespace CALMENO
         /// <summary>
         /// An empty array returns false; a null array throws.
         /// </summary>
-        public static bool IsAnyStateSet(EnumType[] setStates)
+        public static bool IsAnyStateSet(params EnumType[] setStates)
         {
             EnsureInstance();
 

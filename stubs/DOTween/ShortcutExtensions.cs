@@ -12,6 +12,13 @@ namespace DG.Tweening
                 p => target.position = Snap(Vector3.LerpUnclamped(from, endValue, p), snapping));
         }
 
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        {
+            var from = Vector3.zero;
+            return Tweener.Create(target, duration, () => from = target.localPosition,
+                p => target.localPosition = Snap(Vector3.LerpUnclamped(from, endValue, p), snapping));
+        }
+
         /// <summary>Moves only the local x; the other axes keep whatever they are set to meanwhile.</summary>
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
         {

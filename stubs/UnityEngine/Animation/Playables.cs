@@ -6,14 +6,9 @@ using UnityEngine.Playables;
 
 namespace UnityEngine.Playables
 {
-    public enum DirectorUpdateMode { DSPClock = 0, GameTime = 1, UnscaledGameTime = 2, Manual = 3 }
-    public enum PlayState { Paused = 0, Playing = 1 }
-
     internal sealed class GraphData
     {
-        public string Name;
         public bool Valid = true, Playing;
-        public DirectorUpdateMode Mode = DirectorUpdateMode.GameTime;
         public readonly List<NodeData> Nodes = new List<NodeData>();
     }
 
@@ -21,10 +16,8 @@ namespace UnityEngine.Playables
     {
         public GraphData Graph;
         public bool Valid = true;
-        public double Time, Speed = 1, Duration = double.MaxValue;
-        public PlayState State = PlayState.Playing;
+        public double Time, Speed = 1;
         public AnimationClip Clip;
-        public bool IsClip;
     }
 
     public struct PlayableHandle
@@ -39,9 +32,7 @@ namespace UnityEngine.Playables
     {
         readonly PlayableHandle m_Handle;
         internal Playable(PlayableHandle handle) { m_Handle = handle; }
-        public static Playable Null => default;
         public PlayableHandle GetHandle() => m_Handle;
-        public static Playable Create(PlayableGraph graph) => new Playable(graph.AddNode(null, false));
     }
 
     public struct PlayableGraph
@@ -50,13 +41,10 @@ namespace UnityEngine.Playables
         static readonly List<GraphData> s_Playing = new List<GraphData>();
         static PlayableGraphDriver s_Driver;
 
-        public static PlayableGraph Create(string name = null) => new PlayableGraph { m = new GraphData { Name = name ?? "" } };
+        public static PlayableGraph Create(string name = null) => new PlayableGraph { m = new GraphData() };
 
         public bool IsValid() => m != null && m.Valid;
         public bool IsPlaying() => IsValid() && m.Playing;
-        public string GetEditorName() => m?.Name;
-        public void SetTimeUpdateMode(DirectorUpdateMode value) => m.Mode = value;
-        public DirectorUpdateMode GetTimeUpdateMode() => m.Mode;
 
         /// <summary>Starts advancing the graph's playables each frame.</summary>
         public void Play()
@@ -76,33 +64,24 @@ namespace UnityEngine.Playables
         public void Stop() { if (m != null) { m.Playing = false; s_Playing.Remove(m); } }
         public void Destroy() { Stop(); m.Valid = false; foreach (var n in m.Nodes) n.Valid = false; }
 
-        /// <summary>Advances the graph by deltaTime now (for DirectorUpdateMode.Manual).</summary>
-        public void Evaluate(float deltaTime = 0f) => Advance(m, deltaTime);
-
         /// <summary>Root playables: here every playable, since the stand-in has no input connections.</summary>
         public int GetRootPlayableCount() => m.Nodes.Count;
         public Playable GetRootPlayable(int index) => new Playable(new PlayableHandle { m = m.Nodes[index] });
 
-        internal PlayableHandle AddNode(AnimationClip clip, bool isClip)
+        internal PlayableHandle AddNode(AnimationClip clip)
         {
-            var node = new NodeData { Graph = m, Clip = clip, IsClip = isClip };
+            var node = new NodeData { Graph = m, Clip = clip };
             m.Nodes.Add(node);
             return new PlayableHandle { m = node };
         }
 
-        static void Advance(GraphData graph, double dt)
-        {
-            foreach (var n in graph.Nodes)
-                if (n.Valid && n.State == PlayState.Playing) n.Time += dt * n.Speed;
-        }
-
+        /// <summary>Game-time update: each playable's time grows by the frame's delta time x its speed.</summary>
         internal static void AdvancePlaying()
         {
             foreach (var g in s_Playing.ToArray())
             {
                 if (!g.Valid || !g.Playing) { s_Playing.Remove(g); continue; }
-                if (g.Mode == DirectorUpdateMode.Manual) continue;
-                Advance(g, g.Mode == DirectorUpdateMode.UnscaledGameTime ? Time.unscaledDeltaTime : Time.deltaTime);
+                foreach (var n in g.Nodes) if (n.Valid) n.Time += Time.deltaTime * n.Speed;
             }
         }
     }
@@ -119,17 +98,10 @@ namespace UnityEngine.Playables
 
         public static bool IsValid<U>(this U playable) where U : struct, IPlayable => playable.GetHandle().Alive;
         public static void Destroy<U>(this U playable) where U : struct, IPlayable { if (playable.IsValid()) N(playable).Valid = false; }
-        public static PlayableGraph GetGraph<U>(this U playable) where U : struct, IPlayable => new PlayableGraph { m = N(playable)?.Graph };
         public static void SetSpeed<U>(this U playable, double value) where U : struct, IPlayable => N(playable).Speed = value;
         public static double GetSpeed<U>(this U playable) where U : struct, IPlayable => N(playable).Speed;
         public static void SetTime<U>(this U playable, double value) where U : struct, IPlayable => N(playable).Time = value;
         public static double GetTime<U>(this U playable) where U : struct, IPlayable => N(playable).Time;
-        public static void SetDuration<U>(this U playable, double value) where U : struct, IPlayable => N(playable).Duration = value;
-        public static double GetDuration<U>(this U playable) where U : struct, IPlayable => N(playable).Duration;
-        public static bool IsDone<U>(this U playable) where U : struct, IPlayable => N(playable).Time >= N(playable).Duration;
-        public static void Play<U>(this U playable) where U : struct, IPlayable => N(playable).State = PlayState.Playing;
-        public static void Pause<U>(this U playable) where U : struct, IPlayable => N(playable).State = PlayState.Paused;
-        public static PlayState GetPlayState<U>(this U playable) where U : struct, IPlayable => N(playable).State;
     }
 }
 
@@ -141,13 +113,13 @@ namespace UnityEngine.Animations
         AnimationClipPlayable(PlayableHandle handle) { m_Handle = handle; }
         public PlayableHandle GetHandle() => m_Handle;
 
-        public static AnimationClipPlayable Create(PlayableGraph graph, AnimationClip clip) => new AnimationClipPlayable(graph.AddNode(clip, true));
+        public static AnimationClipPlayable Create(PlayableGraph graph, AnimationClip clip) => new AnimationClipPlayable(graph.AddNode(clip));
         public AnimationClip GetAnimationClip() => m_Handle.m?.Clip;
 
         public static implicit operator Playable(AnimationClipPlayable playable) => new Playable(playable.m_Handle);
-        /// <summary>Throws, as Unity does, when the playable is not a clip playable.</summary>
+        /// <summary>Every playable here is a clip playable; a null handle throws, as Unity's cast does.</summary>
         public static explicit operator AnimationClipPlayable(Playable playable) =>
-            playable.GetHandle().m?.IsClip == true ? new AnimationClipPlayable(playable.GetHandle()) : throw new System.InvalidCastException("Incompatible handle: not an AnimationClipPlayable");
+            playable.GetHandle().m != null ? new AnimationClipPlayable(playable.GetHandle()) : throw new System.InvalidCastException("Incompatible handle");
     }
 
     public struct AnimationPlayableOutput

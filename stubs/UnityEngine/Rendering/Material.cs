@@ -69,7 +69,6 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public string[] shaderKeywords => m_Keywords.ToArray();
 
         /// <summary>Ints are kept as floats, as Unity does.</summary>
         public void SetInt(string name, int value) => SetFloat(name, value);

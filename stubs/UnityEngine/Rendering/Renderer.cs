@@ -31,7 +31,6 @@ namespace UnityEngine
             set => sharedMaterials = value;
         }
         public void GetMaterials(List<Material> m) { m.Clear(); m.AddRange(materials); }
-        public void GetSharedMaterials(List<Material> m) { m.Clear(); m.AddRange(m_Materials); }
 
         Material Instance(int i)
         {
@@ -54,7 +53,6 @@ namespace UnityEngine
         /// <summary>Replaces the block's values with the renderer's.</summary>
         public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.m_Values.CopyFrom(Block(0));
         public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex) => dest.m_Values.CopyFrom(Block(materialIndex + 1));
-        public bool HasPropertyBlock() { foreach (var b in m_Blocks) if (!b.isEmpty) return true; return false; }
     }
 
     public class MeshRenderer : Renderer { }
