@@ -23,7 +23,7 @@ namespace Host
             ["booth"] = () => Engine.RegisterScene("booth", () => { }),
             ["standee"] = () => Engine.RegisterScene("standee", () => { }),
             ["npc"] = () => Engine.RegisterScene("npc", () => { }),
-            ["designer"] = () => Engine.RegisterScene("designer", () => { }),
+            ["designer"] = ChatToolScenes.RegisterDesigner,
             ["tech"] = TechScene.Register,
         };
 
@@ -33,6 +33,8 @@ namespace Host
             if (!Builds.TryGetValue(build, out var register)) return false;
             Engine.Reset();
             GameStatics.Reset();
+            PlayFab.PlayFabServerStandIn.Reset();
+            Vivox.VivoxStandIn.Reset();
             register();
             Engine.LoadSceneNow(Engine.SceneBuilders[0].Key);
             return true;
@@ -122,11 +124,21 @@ namespace Host
         static bool Matches(Transform t, string[] names)
         {
             for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
-                if (t == null || t.name != names[i]) return false;
+                if (t == null || NameOf(t.gameObject) != names[i] && t.name != names[i]) return false;
             return true;
         }
 
-        public static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
+        /// <summary>The object's name; among siblings of the same name, with its index: Entry[0], Entry[1].</summary>
+        static string NameOf(GameObject go)
+        {
+            var siblings = go.transform.parent == null
+                ? Engine.SceneObjects().Where(g => g.transform.parent == null).Select(g => g.transform).ToList()
+                : go.transform.parent.Cast<Transform>().ToList();
+            var same = siblings.Where(s => s.name == go.name).ToList();
+            return same.Count > 1 ? $"{go.name}[{same.IndexOf(go.transform)}]" : go.name;
+        }
+
+        public static string PathOf(GameObject go) => (go.transform.parent == null ? "" : PathOf(go.transform.parent.gameObject) + "/") + NameOf(go);
 
         /// <summary>call PATH Component.Method [ARG]: what a scene's event wiring would call.</summary>
         static void Call(string rest)

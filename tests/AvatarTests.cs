@@ -24,7 +24,7 @@ namespace Tests
             var shown = Fresh.Run("show");
             Assert.Contains("MeetingRoom_B: [room]", shown);
             Assert.DoesNotContain("MeetingRoom_A", shown);
-            Assert.Equal(2, shown.Split('\n').Count(l => l.StartsWith("Character(Clone): [character ")));
+            Assert.Equal(2, shown.Split("[character ").Length - 1);
 
             var rig = GameObject.Find("MeetingRoom_B/CameraRig").transform;
             Fresh.Run("click CameraChaircircle", "wait 6");

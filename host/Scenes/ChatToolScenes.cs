@@ -1,6 +1,8 @@
-// The chattool build: scene 0 (the meeting app's menu scene) and the room scenes it loads.
+// The chattool build: scene 0 (the meeting app's menus, started by VoiceChatManager) and the room scenes
+// it loads; and the designer test build.
+using UnityEngine;
 using UnityEngine.Hosting;
-using Utilities.Localization;
+using VoiceChatRoom;
 using static Host.SceneKit;
 
 namespace Host
@@ -14,7 +16,26 @@ namespace Host
 
         static void Build()
         {
-            Shared.Localizer();
+            var parts = Menus.Common();
+            Obj("VoiceChatManager").AddComponent<VoiceChatManager>();
+            Menus.MainMenu(parts, MenuType.ChatTool, Menus.PrivacyNotice(parts));
+            Menus.Designer(parts, MenuType.ChatTool);
+            Menus.Options(parts);
+            Menus.Help(parts);
+            Menus.Popup(parts);
+            Menus.Backgrounds(parts);
+            var busy = Ui("BusyIndicator", parts.Canvas.transform);
+            Add<StateBasedActivation>(busy, "_gameobjectToActivate", Label("Busy", busy.transform, "...").gameObject,
+                "_activateIfANYOfTheseStatesAreSET", new[] { VoiceChatStates.LoginInProgress, VoiceChatStates.JoiningRoom });
+            Menus.LocalizeLabels(parts);
         }
+
+        /// <summary>The designer test build: TESTER_CharacterDesigner opens the designer at once.</summary>
+        public static void RegisterDesigner() => Engine.RegisterScene("designer", () =>
+        {
+            var parts = Menus.Common();
+            Add<TESTER_CharacterDesigner>(Obj("TESTER_CharacterDesigner"), "_characterDesigner", Menus.Designer(parts, MenuType.ChatTool));
+            Menus.LocalizeLabels(parts);
+        });
     }
 }

@@ -222,7 +222,7 @@ namespace VoiceChatRoom
         {
             // The Fair menu accepts an empty name; other menus need at least one character. The
             // saved name is read from the input field.
-            if (_menuType == MenuType.Fair || _playerName.Length > 0)
+            if (_menuType == MenuType.Fair || !string.IsNullOrEmpty(_playerName))
             {
                 string profileName = HelperFunctions.GetArg("debugprofile");
                 PlayerPrefs.SetString("Name" + profileName, _nameInputField.text);

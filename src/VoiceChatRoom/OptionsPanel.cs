@@ -282,7 +282,7 @@ namespace VoiceChatRoom
             _pipelineAsset = GraphicsSettings.currentRenderPipeline as UniversalRenderPipelineAsset;
             if (_pipelineAsset == null) Debug.LogError("OptionsPanel: UniversalRenderPipelineAsset not found");
 
-            string id = PlayerPrefs.GetString("PlayfabLoginID", "");
+            string id = PlayerPrefs.GetString("PlayfabLoginID" + Basics.HelperFunctions.GetArg("debugprofile"), "");
             // Without a saved login id, the localized "no personal id" text is shown instead.
             _playerID.text = string.IsNullOrEmpty(id) ? id = Utilities.Localization.Localizer.Instance["UILabel_NoPersonal_ID"] : id;
 
@@ -312,6 +312,18 @@ namespace VoiceChatRoom
                 }
             }
             _audioInputDropdown.RefreshShownValue();
+
+            IAudioDevices mOutputDevices = VivoxVoiceManager.Instance.AudioOutputDevices;
+            _audioOutputDropdown.ClearOptions();
+            foreach (IAudioDevice outputDevice in mOutputDevices.AvailableDevices)
+            {
+                _audioOutputDropdown.options.Add(new TMP_Dropdown.OptionData(outputDevice.Name));
+                if (Equals(outputDevice, mOutputDevices.ActiveDevice))
+                {
+                    _audioOutputDropdown.SetValueWithoutNotify(_audioOutputDropdown.options.Count - 1);
+                }
+            }
+            _audioOutputDropdown.RefreshShownValue();
 
 
             //RESOLUTION PICKER

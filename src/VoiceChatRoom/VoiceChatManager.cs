@@ -542,7 +542,7 @@ namespace VoiceChatRoom
                     if (VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.ExchangeRound || !VoiceChatRoomData.Settings.ExchangeRoundIsFreeflow)
                     {
                         uint timeoutDuration = 0;
-                        if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.NotTalking)
+                        if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
                         {
                             timeoutDuration = 30;
                         }
@@ -574,7 +574,7 @@ namespace VoiceChatRoom
                                 EndFeedback();
                             }
                             else if (VoiceChatRoomData.AmIFirstPlayer() && VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.ExchangeRound
-                                && VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.NotTalking)
+                                && VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
                             {
                                 AdvanceFromExchangePhase();
                             }

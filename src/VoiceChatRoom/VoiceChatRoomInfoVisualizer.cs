@@ -180,7 +180,7 @@ namespace VoiceChatRoom
 
 						// Slot lengths in seconds per speaker state; any other state uses the
 						// phase's speaking time below.
-						if(VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.Waiting)
+						if(VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
 						{
 							currentTimerForThisUser = 30;
 						}
@@ -206,7 +206,7 @@ namespace VoiceChatRoom
 
 						if (timeLeftForThisUser > 0)
 						{
-							if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.Waiting)
+							if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
 							{
 								// Free-flow exchange is handled above, so this branch covers a
 								// waiting speaker in a non-free-flow exchange round.

@@ -89,13 +89,13 @@ namespace VoiceChatRoom
 						
 						// A Waiting speaker always gets a 30-second window, whatever the phase's
 						// own length.
-						if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.Waiting)
+						if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
 							remainingTime = 30 - currentTimePassed;
 
 						// At zero or below, the turn is treated as over.
 						if (remainingTime > 0)
 						{
-							if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.Waiting)
+							if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
 							{
 								if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.ExchangeRound)
 									RoomInfoLabel.text = "Anybody can take the microphone now... " + SecondsToString(remainingTime);

@@ -445,7 +445,7 @@ namespace VoiceChatRoom
 		{
 			// Free walking only happens while standing in the lobby. In all other phases, movement
 			// messages are ignored so seated avatars stay in their chairs.
-			if ((VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.Intro) && (VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.MeetingFinished)) return;
+			if ((VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.PreMeeting) && (VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.MeetingFinished)) return;
 
 			for (int i = 0; i < _roomMembers.Count; i++)
 			{
@@ -459,7 +459,7 @@ namespace VoiceChatRoom
 
 		void OnPlayerMoveDirMessageReceived(string playfabID, Vector3 direction)
 		{
-			if ((VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.Intro) && (VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.MeetingFinished)) return;
+			if ((VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.PreMeeting) && (VoiceChatRoomData.CurrentRoomState.Phase != RoomPhase.MeetingFinished)) return;
 
 			for (int i = 0; i < _roomMembers.Count; i++)
 			{
@@ -656,7 +656,7 @@ namespace VoiceChatRoom
 						// The Intro and MeetingFinished phases use standing spots; every other
 						// phase uses the chair circle. This matches where TransitionToLobby and
 						// TransitionToChairCircle put the existing members.
-						if ((VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.Intro) || (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.MeetingFinished))
+						if ((VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreMeeting) || (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.MeetingFinished))
 						{
 							if (speakingJoin)
 							{

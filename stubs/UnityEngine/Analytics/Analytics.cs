@@ -16,3 +16,13 @@ namespace UnityEngine.Analytics
         }
     }
 }
+
+namespace UnityEngine.Analytics
+{
+    /// <summary>The analytics service's data privacy page: the stand-in answers with a placeholder address for this app.</summary>
+    public static class DataPrivacy
+    {
+        public static void FetchPrivacyUrl(System.Action<string> success, System.Action<string> failure = null) =>
+            success?.Invoke("https://privacy.invalid/analytics?app=" + System.Uri.EscapeDataString(Application.productName));
+    }
+}

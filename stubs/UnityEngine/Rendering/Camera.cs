@@ -16,16 +16,13 @@ namespace UnityEngine
         public int pixelHeight => (int)pixelRect.height;
         public float aspect => pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f;
 
-        /// <summary>
-        /// The first enabled camera tagged "MainCamera", else (the stand-in's choice, where Unity gives null)
-        /// the first enabled camera.
-        /// </summary>
+        /// <summary>The first enabled camera tagged "MainCamera", else null.</summary>
         public static Camera main
         {
             get
             {
                 var cameras = FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
-                return cameras.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cameras.FirstOrDefault();
+                return cameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
             }
         }
 

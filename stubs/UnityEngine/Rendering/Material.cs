@@ -31,7 +31,6 @@ namespace UnityEngine
         List<object> m_Values = new List<object>();
 
         public bool isEmpty => m_Ids.Count == 0;
-        public bool Has(int id) => m_Ids.Contains(id);
         public void Set(int id, object value)
         {
             var i = m_Ids.IndexOf(id);
@@ -83,9 +82,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) => m_Values.Set(nameID, value);
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => m_Values.Color(nameID);
-        /// <summary>True once the property has a value (the stand-in has no shader source to ask).</summary>
-        public bool HasProperty(string name) => m_Values.Has(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => m_Values.Has(nameID);
 
         public void EnableKeyword(string keyword) { if (!m_Keywords.Contains(keyword)) m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);

@@ -57,7 +57,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         /// <summary>
         /// The nearest enabled collider of an active object on a layer in layerMask whose bounds the ray enters
