@@ -56,6 +56,7 @@ namespace UnityEngine.Hosting
             SceneManager.ClearEvents();
             Time.ResetClock();
             Input.ResetAll();
+            Screen.ResetAll();
             PlayerPrefs.Reload();
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources: Load gives a blank placeholder of the asked type named after the
-// path's last part (textures and sprites 1x1, audio clips of length 0, text assets with "" text), the
+// path's last part (textures and sprites 1x1, audio clips of one silent second, text assets with "" text), the
 // same object on each call while it lives; FindObjectsOfTypeAll also finds textures, sprites and clips
 // that are in no scene.
 using System;
@@ -29,7 +29,7 @@ namespace UnityEngine
             Object asset = null;
             if (typeof(T) == typeof(Texture) || typeof(T) == typeof(Texture2D)) asset = new Texture2D(1, 1) { name = name };
             else if (typeof(T) == typeof(Sprite)) { asset = Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f)); asset.name = name; }
-            else if (typeof(T) == typeof(AudioClip)) asset = AudioClip.Create(name, 0, 1, 44100, false);
+            else if (typeof(T) == typeof(AudioClip)) asset = AudioClip.Create(name, 44100, 1, 44100, false);
             else if (typeof(T) == typeof(TextAsset)) asset = new TextAsset("") { name = name };
             if (asset != null) s_Loaded[(path, typeof(T))] = asset;
             return (T)asset;

@@ -25,6 +25,9 @@ namespace UnityEngine
             get => fullScreenMode != FullScreenMode.Windowed;
             set { if (value != fullScreen) fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         }
+        /// <summary>Host hook: the screen as at program start.</summary>
+        public static void ResetAll() => SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
+
         public static Resolution[] resolutions => (Resolution[])Supported.Clone();
         // As documented: in window mode this is the desktop's resolution.
         public static Resolution currentResolution => fullScreen ? Res(width, height) : Res(1920, 1080);
