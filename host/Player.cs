@@ -8,6 +8,8 @@ using System.Reflection;
 using CALMENO;
 using UnityEngine;
 using UnityEngine.Hosting;
+using PlayFab;
+using Vivox;
 using VoiceChatRoom;
 
 namespace Host
@@ -33,8 +35,8 @@ namespace Host
             if (!Builds.TryGetValue(build, out var register)) return false;
             Engine.Reset();
             GameStatics.Reset();
-            PlayFab.PlayFabServerStandIn.Reset();
-            Vivox.VivoxStandIn.Reset();
+            PlayFabServerStandIn.Reset();
+            VivoxStandIn.Reset();
             register();
             Engine.LoadSceneNow(Engine.SceneBuilders[0].Key);
             return true;
@@ -48,7 +50,12 @@ namespace Host
 
         public static void Frames(int count)
         {
-            for (int i = 0; i < count && !Engine.HasQuit; i++) Engine.Frame();
+            // Transfers under way finish before the next frame, so a request answers on the frame after it is sent.
+            for (int i = 0; i < count && !Engine.HasQuit; i++)
+            {
+                WebRequests.WaitForTransfers();
+                Engine.Frame();
+            }
         }
 
         /// <summary>Runs one typed line, then one frame (a wait runs its frames instead).</summary>
@@ -74,6 +81,7 @@ namespace Host
                     case "key": Input.PressKey(Enum.Parse<KeyCode>(rest, true)); break;
                     case "clipboard": GUIUtility.systemCopyBuffer = rest; break;
                     case "call": Call(rest); break;
+                    case "peer": Peer(rest); break;
                     case "quit": Application.Quit(); break;
                     default: Console.WriteLine($"Unknown command '{parts[0]}'."); return;
                 }
@@ -84,6 +92,33 @@ namespace Host
                 return;
             }
             Frames(1);
+        }
+
+        /// <summary>
+        /// peer join ID NAME | leave ID | say ID TEXT | speak ID on|off: the other members of the meeting. A joining
+        /// peer's own client signs in, registers in the local player's room and joins its voice channel.
+        /// </summary>
+        static void Peer(string rest)
+        {
+            var words = rest.Split(' ', 3);
+            var id = PlayFabServerStandIn.PlayFabIdFor(words[1]);
+            var arg = words.Length > 2 ? words[2] : "";
+            bool done;
+            switch (words[0])
+            {
+                case "join":
+                    var group = VoiceChatRoomData.PlayfabSharedGroupID;
+                    if (string.IsNullOrEmpty(group)) { Console.WriteLine("No meeting to join."); return; }
+                    PlayFabServerStandIn.Login(words[1]);
+                    PlayFabServerStandIn.CallAs(words[1], "registerPlayerInRoom", new { groupID = group });
+                    done = VivoxStandIn.Join(id, arg == "" ? words[1] : arg);
+                    break;
+                case "leave": done = VivoxStandIn.Leave(id); break;
+                case "say": done = VivoxStandIn.Say(id, arg); break;
+                case "speak": done = VivoxStandIn.Speak(id, arg == "on"); break;
+                default: throw new ArgumentException($"Unknown peer line '{words[0]}'.");
+            }
+            if (!done) Console.WriteLine($"Peer {words[1]} can't {words[0]} now.");
         }
 
         static void Report(string problem)

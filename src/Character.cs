@@ -122,12 +122,7 @@ public class Character : MonoBehaviour, ISimpleInteractableObject
     {
         _navigation = GetComponent<CharacterNavigation>();
         _navigation.OnWalkStateChanged += OnWalkStateChanged;
-    }
-
-    private void Start()
-    {
-        if (_comment != null)
-            _comment.Initialize(_look.GetHeadRoot());
+        _comment.Initialize(_look.GetHeadRoot());
     }
 
     private void Update()

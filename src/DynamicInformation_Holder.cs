@@ -57,7 +57,7 @@ public class DynamicInformation_Holder : MonoBehaviour, ISimpleInteractableObjec
             page.ShowJsonURL(_jsonURL);
         }
 
-        VoiceChatRoom.SetState(VoiceChatRoom.VoiceChatStates.InfoPage);
+        CALMENO.MultiStateMachine<VoiceChatRoom.VoiceChatStates>.SetState(VoiceChatRoom.VoiceChatStates.InfoPage);
     }
 
     public void TriggerAction()

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static VoiceChatRoom;
+using VoiceChatRoom;
 
 public class WorldInteractionManager : MonoBehaviour
 {

@@ -91,7 +91,7 @@ namespace Host
             camera.tag = "MainCamera";
             var cameraRig = Add<CameraRig>(rig, "_camera", camera);
             var room = Obj("Room", go.transform);
-            Obj("Floor", room.transform).AddComponent<BoxCollider>().Also(c => c.size = new Vector3(30, 0.1f, 20));
+            Obj("Floor", room.transform).Also(f => f.layer = LayerMask.NameToLayer("Clickable")).AddComponent<BoxCollider>().Also(c => c.size = new Vector3(30, 0.1f, 20));
             var board = Obj("Whiteboard", room.transform);
             var boardCanvas = Ui("Canvas", board.transform).AddComponent<Canvas>().Also(c => c.renderMode = RenderMode.WorldSpace);
             var whiteboard = Add<Whiteboard>(board, "_headline", Label("Headline", boardCanvas.transform));

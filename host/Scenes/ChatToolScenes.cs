@@ -12,6 +12,7 @@ namespace Host
         public static void Register()
         {
             Engine.RegisterScene("chattool", Build);
+            MeetingUi.RegisterRoomScenes();
         }
 
         static void Build()
@@ -22,7 +23,9 @@ namespace Host
             Menus.Designer(parts, MenuType.ChatTool);
             Menus.Options(parts);
             Menus.Help(parts);
-            Menus.Popup(parts);
+            MeetingUi.Login(parts);
+            MeetingUi.RoomSelection(parts);
+            MeetingUi.Room(parts, Menus.Popup(parts));
             Menus.Backgrounds(parts);
             var busy = Ui("BusyIndicator", parts.Canvas.transform);
             Add<StateBasedActivation>(busy, "_gameobjectToActivate", Label("Busy", busy.transform, "...").gameObject,

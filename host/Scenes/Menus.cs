@@ -102,7 +102,7 @@ namespace Host
         static Rect[] UvRects() => Enumerable.Range(0, CharacterLook.AMOUNT_OF_HAIRSTYLES + 1).Select(i => new Rect(i * 0.04f, 0, 0.04f, 1)).ToArray();
 
         /// <summary>Fills every Rect[] field (the look icons' texture rects).</summary>
-        static T WithUvRects<T>(T component) where T : Component
+        public static T WithUvRects<T>(T component) where T : Component
         {
             foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(Rect[])))
                 f.SetValue(component, UvRects());
@@ -206,7 +206,7 @@ namespace Host
 
         public static Popup Popup(Parts parts)
         {
-            var go = Ui("Popup", parts.Canvas.transform, false);
+            var go = Ui("Popup", parts.Canvas.transform);
             var buttons = Ui("ButtonArea", go.transform);
             var accept = SoundButton(parts, "AcceptButton", buttons.transform);
             var decline = SoundButton(parts, "DeclineButton", buttons.transform);

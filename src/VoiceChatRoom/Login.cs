@@ -123,9 +123,11 @@ namespace VoiceChatRoom
         private void OnRetryButtonClicked()
         {
             _resultArea.SetActive(false);
-            // Only sets the state; the LoggingIn callback reacts to it. LoginCoroutine is started
-            // only from Show.
+            // Signs in again with the stored name; LoginFailed is cleared so a second failure
+            // shows the failure layout anew.
+            MultiStateMachine<VoiceChatStates>.UnSetState(VoiceChatStates.LoginFailed);
             MultiStateMachine<VoiceChatStates>.SetState(VoiceChatStates.LoginInProgress);
+            StartCoroutine(LoginCoroutine(PlayerPrefs.GetString("Name" + HelperFunctions.GetArg("debugprofile"), null)));
         }
         
         private void LoggingIn()

@@ -129,9 +129,8 @@ public class RoomSelection : MonoBehaviour
         EnterRoomResultArea.SetActive(false);
         if (_enterRoomCoroutine != null)
         {
-            // The field is not cleared here, so once Back has stopped a running sequence, later
-            // Enter clicks are refused until the field is reset.
             StopCoroutine(_enterRoomCoroutine);
+            _enterRoomCoroutine = null;
         }
         MultiStateMachine<VoiceChatStates>.UnSetState(VoiceChatStates.RoomSelection);
     }

@@ -17,6 +17,11 @@ namespace VoiceChatRoom
         BeachBig 		 = 6,
 
         CabinSmall		 = 7,
-        CabinBig 		 = 8
+        CabinBig 		 = 8,
+
+        /// <summary>
+        /// A room without a scene of its own, where the members never move to the chair circle.
+        /// </summary>
+        Lite			 = 9
     }
 }

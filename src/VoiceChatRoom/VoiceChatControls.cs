@@ -1,5 +1,5 @@
 using CALMENO;
-using CharacterLook;
+using static CharacterLook;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,6 @@
 namespace VoiceChatRoom
 {
-	using Character;
+	using static Character;
 	using CALMENO;
 	using System;
 	using System.Collections.Generic;
@@ -484,7 +484,7 @@ namespace VoiceChatRoom
 			// The state callbacks call this repeatedly. The position guard keeps avatars and the
 			// camera from being re-sent to the same place.
 			if ((_currentPosition == Positions.ChairCircle)) return;
-			if (VoiceChatRoomData.Settings.Type == RoomType.Lite) return;
+			if (VoiceChatRoomData.Settings.Type == (int)RoomType.Lite) return;
 
 			_currentPosition = Positions.ChairCircle;
 			_transitionToChairCircleTriggered = false;

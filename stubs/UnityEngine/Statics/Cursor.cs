@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Cursor, CursorLockMode and CursorMode (visibility and lock state; no cursor images yet).
+// Stand-in for the Unity engine's Cursor, CursorLockMode and CursorMode: visibility, lock state and the texture set as cursor.
 namespace UnityEngine
 {
     public enum CursorLockMode { None, Locked, Confined }
@@ -9,5 +9,8 @@ namespace UnityEngine
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+        /// <summary>The texture last set as cursor (null: the system's arrow).</summary>
+        public static Texture2D current { get; private set; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => current = texture;
     }
 }
