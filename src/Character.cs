@@ -274,10 +274,12 @@ public class Character : MonoBehaviour, ISimpleInteractableObject
         PlayWalk(position - transform.position);
     }
 
+    /// <summary>
+    /// Walks on in the direction until StopMoving, which gives the state to take.
+    /// </summary>
     public void MoveInDirection(Vector3 direction, CharacterState stateAfterMovement, CharacterFacingDirection facingAfterMovement)
     {
         _movingToTarget = false;
-        _stateAfterMovement = stateAfterMovement;
         _navigation.WalkInDirection(direction);
         PlayWalk(direction);
     }
@@ -299,9 +301,6 @@ public class Character : MonoBehaviour, ISimpleInteractableObject
     private void OnWalkStateChanged(bool isWalking)
     {
         _walkStarted |= isWalking;
-        // A walk in a direction that ends by itself goes back to its state.
-        if (!isWalking && !_movingToTarget)
-            SetState(_stateAfterMovement, 0.0f);
     }
 
     private void Face(CharacterFacingDirection facing)

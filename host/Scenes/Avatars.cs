@@ -76,7 +76,7 @@ namespace Host
             var comment = Add<CharacterComment>(root, "_audioSource", commentAudio, "_commentBubble", bubble,
                 "_commentBubbleTransform", bubble.transform, "_commentBubbleCanvasGroup", bubble.AddComponent<CanvasGroup>(),
                 "_commentBubbleText", Label("Text", bubble.transform), "_bubbleTip", Ui("Tip", bubble.transform).transform,
-                "_micIndicator", Ui("Mic", canvas.transform, false).Also(m => m.AddComponent<Image>()));
+                "_micIndicator", Ui("Mic", canvas.transform, false).Also(m => m.AddComponent<Image>().sprite = Resources.Load<Sprite>("mic")));
             Add<CharacterSounds>(root, "_audioSource", root.AddComponent<AudioSource>());
             Add<Character>(root, "_look", look, "_animation", animation, "_clips", clips, "_comment", comment, "_model", model.transform);
         }).GetComponent<Character>();

@@ -54,8 +54,10 @@ namespace Host
         public static void Room(Menus.Parts parts, Popup popup)
         {
             var canvas = parts.Canvas.transform;
-            var controls = Wire(Add<VoiceChatControls>(Ui("VoiceChatControls", canvas), "_theme", parts.Theme, "Clip_PhaseChange", parts.ClickSound,
-                "_portrait", Portrait(parts, "Portrait", null)));
+            var controlsObject = Ui("VoiceChatControls", canvas);
+            var controls = Wire(Add<VoiceChatControls>(controlsObject, "_theme", parts.Theme, "Clip_PhaseChange", parts.ClickSound,
+                "_portrait", Portrait(parts, "Portrait", controlsObject.transform),
+                "_globalClockHint", Label("GlobalClockHint", controlsObject.transform).gameObject, "UnmuteHint", Label("UnmuteHint", controlsObject.transform).gameObject));
             foreach (var button in controls.GetComponentsInChildren<Button>(true))
                 Add<CALMENO.SimpleAudioButton>(button.gameObject, "ClipOnClick", parts.ClickSound);
 
@@ -75,6 +77,7 @@ namespace Host
             {
                 go.AddComponent<RectTransform>();
                 Wire(Add<VoiceChatRoomMemberEntry>(go, "_portrait", Portrait(parts, "Portrait", go.transform),
+                    "_talkIndicator", Ui("TalkIndicator", go.transform).Also(t => t.AddComponent<Image>().sprite = Sprite("talking")),
                     "_spriteMicOff", Sprite("mic_off"), "_spriteMicOn", Sprite("mic_on"), "_spriteMic", Sprite("mic"),
                     "_spriteSpeakerOn", Sprite("speaker_on"), "_spriteSpeakerOff", Sprite("speaker_off"), "_giveFeedback", Sprite("give_feedback")));
             }).GetComponent<VoiceChatRoomMemberEntry>();
@@ -82,7 +85,7 @@ namespace Host
             Add<VoiceChatRoomMemberList>(list, "UserInfoPanel", Ui("UserInfoPanel", list.transform).transform, "MemberDebugPanelPrefab", entryPrefab);
 
             var debug = Ui("DebugPanel", canvas);
-            Wire(debug.AddComponent<VoiceChatTalkTools>());
+            Wire(Ui("TalkTools", debug.transform).AddComponent<VoiceChatTalkTools>());
             Wire(Ui("StateVisualizer", debug.transform).AddComponent<VoiceChatRoomStateVisualizerDebug>());
             var debugEntry = Engine.Prefab("MemberDebug", go =>
             {

@@ -73,6 +73,7 @@ namespace Host
             ["CreateMeetingButton"] = StrID.UILabel_CreateMeeting, ["ToggleCategory_General"] = StrID.UILabel_General,
             ["ToggleCategory_Graphics"] = StrID.UILabel_Graphics, ["ToggleHalfRes"] = StrID.Menu_LowQuality, ["ToggleWindowed"] = StrID.UILabel_Windowmode,
             ["BackToMenuButton"] = StrID.Menu_BackToMainmenu, ["CloseOptionsButton"] = StrID.UILabel_Okay, ["InputHint"] = StrID.Designer_FillIn,
+            ["GlobalClockHint"] = StrID.Hint_GlobalTimeIsAboutOver, ["UnmuteHint"] = StrID.Hint_UseMuteButton,
             ["RetryButton"] = StrID.UILabel_Retry, ["BackButton"] = StrID.UILabel_Back, ["EnterButton"] = StrID.Join_Enter,
         };
 
