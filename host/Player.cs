@@ -21,7 +21,7 @@ namespace Host
         {
             ["chattool"] = ChatToolScenes.Register,
             ["fair"] = () => Engine.RegisterScene("fair", () => { }),
-            ["adventure"] = () => Engine.RegisterScene("adventure", () => { }),
+            ["adventure"] = AdventureScenes.Register,
             ["booth"] = () => Engine.RegisterScene("booth", () => { }),
             ["standee"] = () => Engine.RegisterScene("standee", () => { }),
             ["npc"] = () => Engine.RegisterScene("npc", () => { }),

@@ -1,6 +1,6 @@
 // The short text `show` prints for a visible UI component: texts in quotes, [button], [x]/[ ], [slider 0.50],
 // [input "text"], [dropdown "caption" i/n], <sprite NAME>, <texture NAME>; " (disabled)" after a selectable
-// that takes no input. Nothing for disabled components or under a CanvasGroup with alpha 0 or a disabled Canvas.
+// that takes no input; [gui "text"] for IMGUI labels; the city's train doors, portal glow and moving objects. Nothing for disabled components or under a CanvasGroup with alpha 0 or a disabled Canvas.
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Hosting;
 using UnityEngine.UI;
+using PathCreation.Examples;
 using VoiceChatRoom;
 using static Host.SceneKit;
 
@@ -45,9 +46,19 @@ namespace Host
                 case RawImage r when r.texture: return $"<texture {r.texture.name}>";
                 case Character ch: return $"[character {ch.GetCurrentLookString()} {Field(typeof(Character), "_state").GetValue(ch)}]";
                 case MeetingRoom _: return "[room]";
+                case CityTrain train: return $"[train doors {Doors(train.Private<CityTrain.TrainDoorTransform[]>("_doorTransforms_Left"))} | "
+                    + $"{Doors(train.Private<CityTrain.TrainDoorTransform[]>("_doorTransforms_Right"))}{(train.Private<GameObject[]>("_TrainNightObjects").Any(o => o.activeSelf) ? ", night" : "")}]";
+                case MeshRenderer r when r.CompareTag("AreaPortal"): return $"[portal glow {Number(r.sharedMaterial.GetFloat("_Intensity"))}]";
+                case Flatten _: case PathFollowerPlus _: case PathFollower _: return $"[at {Vector(c.transform.position)} facing {Vector(c.transform.forward)}]";
+                case Behaviour g when ImGui.LabelsOf(g).Count > 0: return string.Concat(ImGui.LabelsOf(g).Select(l => $"[gui \"{l.Replace("\n", "\\n")}\"]"));
                 default: return null;
             }
         }
+
+        static T Private<T>(this Component c, string name) => (T)Field(c.GetType(), name).GetValue(c);
+        static string Number(float f) => f.ToString("0.00", CultureInfo.InvariantCulture);
+        static string Vector(Vector3 v) => $"({Number(v.x)}, {Number(v.y)}, {Number(v.z)})";
+        static string Doors(CityTrain.TrainDoorTransform[] doors) => string.Join(" ", doors.Select(d => Mathf.RoundToInt(Mathf.DeltaAngle(0, d.DoorTransform.localEulerAngles.z))));
 
         static string Caption(TMP_Dropdown d) =>
             d.captionText ? d.captionText.text : d.value < d.options.Count ? d.options[d.value].text : "";

@@ -108,7 +108,8 @@ namespace UnityEngine.Hosting
             }
             s_Coroutines.RemoveAll(c => c.m_Done);
             foreach (var b in LiveBehaviours()) if (b.m_Started && b.isActiveAndEnabled) Call(b, "LateUpdate");
-            foreach (var b in LiveBehaviours()) if (b.m_Started && b.isActiveAndEnabled) Call(b, "OnGUI");
+            ImGui.Begin();
+            foreach (var b in LiveBehaviours()) if (b.m_Started && b.isActiveAndEnabled) { ImGui.Drawing(b); Call(b, "OnGUI"); }
             foreach (var t in s_TimedDestroy.ToArray())
                 if (Time.time >= t.at) { s_TimedDestroy.Remove(t); s_PendingDestroy.Add(t.obj); }
             ProcessDestroys();
