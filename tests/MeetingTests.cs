@@ -345,7 +345,9 @@ namespace Tests
             Fresh.Run("wait 6");
             Assert.True(IsSet(VoiceChatStates.Mainmenu));
             Assert.False(IsSet(VoiceChatStates.InsideRoom));
-            Assert.True(IsSet(VoiceChatStates.DisconnectedUnknownError) || Fresh.Run("show Popup").Contains("Verbindung"));
+            Assert.Contains("Headline: \"Verbindungsproblem\"", Fresh.Run("show Popup"));
+            Fresh.Run("click Popup/ButtonArea/AcceptButton");
+            Assert.False(IsSet(VoiceChatStates.DisconnectedUnknownError));
         }
 
         [Fact]
