@@ -73,7 +73,7 @@ namespace Tests
             Assert.Contains(VivoxStandIn.SentMessages, m => m.StartsWith("4"));
 
             Fresh.Run("peer speak p1 on", "wait 0.2");
-            Assert.NotNull(Avatar(Id("p1")).transform.Find("CommentCanvas/Mic").gameObject.activeInHierarchy ? "" : null);
+            Assert.True(Avatar(Id("p1")).transform.Find("CommentCanvas/Mic").gameObject.activeSelf);
             Assert.Contains("TalkIndicator: <sprite talking>", Fresh.Run("show VoiceChatRoomMemberList"));
             Fresh.Run("peer speak p1 off", "wait 0.2");
             Assert.False(Avatar(Id("p1")).transform.Find("CommentCanvas/Mic").gameObject.activeSelf);
@@ -168,8 +168,8 @@ namespace Tests
             Assert.False(VivoxVoiceManager.Instance.Muted);
         }
 
-        /// <summary>Everyone passes the lightning round, and the exchange round starts with the local player talking.</summary>
-        static void ToExchangeRoundTalking()
+        /// <summary>Everyone passes the lightning round, and the exchange round starts.</summary>
+        static void ToExchangeRound()
         {
             ToLightningRound();
             Fresh.Run($"click {Controls}PassMikeButton", "wait 0.2");
@@ -177,6 +177,11 @@ namespace Tests
             Act("p2", "passMike");
             Fresh.Run("wait 11");
             Assert.True(IsSet(VoiceChatStates.Exchange));
+        }
+
+        static void ToExchangeRoundTalking()
+        {
+            ToExchangeRound();
             Fresh.Run($"click {Controls}AcceptMikeButton", "wait 0.2");
         }
 
@@ -231,12 +236,7 @@ namespace Tests
         public void InAFreeFlowExchangeAllReadyLetsTheFirstPlayerMoveOn()
         {
             Meeting(rounds: "121");
-            ToLightningRound();
-            Fresh.Run($"click {Controls}PassMikeButton", "wait 0.2");
-            Act("p1", "passMike");
-            Act("p2", "passMike");
-            Fresh.Run("wait 11");
-            Assert.True(IsSet(VoiceChatStates.Exchange));
+            ToExchangeRound();
             Assert.False(VivoxVoiceManager.Instance.Muted);
 
             Fresh.Run("click EnoughSaidToggle", "wait 0.5");
