@@ -20,11 +20,11 @@ namespace Host
         public static readonly Dictionary<string, Action> Builds = new Dictionary<string, Action>
         {
             ["chattool"] = ChatToolScenes.Register,
-            ["fair"] = () => Engine.RegisterScene("fair", () => { }),
+            ["fair"] = FairScenes.Register,
             ["adventure"] = () => Engine.RegisterScene("adventure", () => { }),
-            ["booth"] = () => Engine.RegisterScene("booth", () => { }),
-            ["standee"] = () => Engine.RegisterScene("standee", () => { }),
-            ["npc"] = () => Engine.RegisterScene("npc", () => { }),
+            ["booth"] = PreviewScenes.RegisterBooth,
+            ["standee"] = PreviewScenes.RegisterStandee,
+            ["npc"] = PreviewScenes.RegisterNpc,
             ["designer"] = ChatToolScenes.RegisterDesigner,
             ["tech"] = TechScene.Register,
         };

@@ -1,6 +1,8 @@
 // The short text `show` prints for a visible UI component: texts in quotes, [button], [x]/[ ], [slider 0.50],
-// [input "text"], [dropdown "caption" i/n], <sprite NAME>, <texture NAME>; " (disabled)" after a selectable
+// [input "text"], [dropdown "caption" i/n], <sprite NAME>, <texture NAME>, [character LOOK STATE at X,Z],
+// [outlined] (a hovered world object); " (disabled)" after a selectable
 // that takes no input. Nothing for disabled components or under a CanvasGroup with alpha 0 or a disabled Canvas.
+using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -43,7 +45,9 @@ namespace Host
                 case TMP_Dropdown d: return $"[dropdown \"{Caption(d)}\" {d.value}/{d.options.Count}]" + off;
                 case Image i when i.sprite: return $"<sprite {i.sprite.name}>";
                 case RawImage r when r.texture: return $"<texture {r.texture.name}>";
-                case Character ch: return $"[character {ch.GetCurrentLookString()} {Field(typeof(Character), "_state").GetValue(ch)}]";
+                case Character ch: return $"[character {ch.GetCurrentLookString()} {Field(typeof(Character), "_state").GetValue(ch)}{(ch.IsCurrentlyWalking ? " walking" : "")}"
+                    + FormattableString.Invariant($" at {ch.transform.position.x:0.0},{ch.transform.position.z:0.0}]");
+                case EPOOutline.Outlinable _: return "[outlined]";
                 case MeetingRoom _: return "[room]";
                 default: return null;
             }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Reads the first command-line argument (args[0] is the executable) as a file name and passes it
-/// to the booth, standee and NPC set on this object.
+/// to the booth (as the file's content), standee and NPC set on this object.
 /// </summary>
 public class CommandLineParser : MonoBehaviour
 {
@@ -28,7 +28,7 @@ public class CommandLineParser : MonoBehaviour
 
             if (_booth != null)
             {
-                _booth.Initialize(args[1].ToString());
+                _booth.Initialize(LoadBoothJsonContent(args[1].ToString()));
             }
 
             if (_standee != null)

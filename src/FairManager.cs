@@ -67,7 +67,7 @@ public class FairManager : MonoBehaviour
     void EnterFair()
     {
         Debug.Log("ENTERING FAIR...");
-        _playerLookDefinition = PlayerPrefs.GetString("LookDefinition", null);
+        _playerLookDefinition = PlayerPrefs.GetString("LookDefinition" + Basics.HelperFunctions.GetArg("debugprofile"), null);
         Debug.Log("Look found: " + !string.IsNullOrEmpty(_playerLookDefinition));
         _playerCharacter.SetLookDefinition(_playerLookDefinition);
         _playerCharacter.SetScaleY(1.2f);

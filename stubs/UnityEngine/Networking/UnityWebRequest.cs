@@ -97,6 +97,8 @@ namespace UnityEngine.Networking
             if (string.IsNullOrEmpty(url)) return Response.Fail("Malformed URL");
             string path = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath
                 : url.Contains("://") ? null : url;
+            // A relative path not found in the working folder is read beside the program, as a player started from its folder would.
+            if (path != null && !Path.IsPathRooted(path) && !File.Exists(path)) path = Path.Combine(AppContext.BaseDirectory, path);
             if (path != null)
             {
                 try { return new Response { Data = File.ReadAllBytes(path), Code = 200, Result = Result.Success }; }
