@@ -1,5 +1,5 @@
 // The short text `show` prints for a visible UI component: texts in quotes, [button], [x]/[ ], [slider 0.50],
-// [input "text"], [dropdown "caption" i/n], <sprite NAME>, <texture NAME>, [character LOOK STATE at X,Z],
+// [input "text"], [dropdown "caption" i/n], <sprite NAME>, <texture NAME>, [character LOOK at X,Z [walking] STATE],
 // [outlined] (a hovered world object); " (disabled)" after a selectable
 // that takes no input. Nothing for disabled components or under a CanvasGroup with alpha 0 or a disabled Canvas.
 using System;
@@ -45,8 +45,8 @@ namespace Host
                 case TMP_Dropdown d: return $"[dropdown \"{Caption(d)}\" {d.value}/{d.options.Count}]" + off;
                 case Image i when i.sprite: return $"<sprite {i.sprite.name}>";
                 case RawImage r when r.texture: return $"<texture {r.texture.name}>";
-                case Character ch: return $"[character {ch.GetCurrentLookString()} {Field(typeof(Character), "_state").GetValue(ch)}{(ch.IsCurrentlyWalking ? " walking" : "")}"
-                    + FormattableString.Invariant($" at {ch.transform.position.x:0.0},{ch.transform.position.z:0.0}]");
+                case Character ch: return FormattableString.Invariant($"[character {ch.GetCurrentLookString()} at {ch.transform.position.x:0.0},{ch.transform.position.z:0.0} ")
+                    + $"{(ch.IsCurrentlyWalking ? "walking " : "")}{Field(typeof(Character), "_state").GetValue(ch)}]";
                 case EPOOutline.Outlinable _: return "[outlined]";
                 case MeetingRoom _: return "[room]";
                 default: return null;
