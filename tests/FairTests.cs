@@ -64,6 +64,16 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFairTakesTheLookSavedUnderTheDebugProfile()
+        {
+            var shown = PreviewTests.Host("debugprofile Bea", "fair", "wait 0.1\nclick MainMenuEntry(Clone)[1]\nwait 1\nclick AcceptButton\nwait 1\n" +
+                "click MainMenuEntry(Clone)[0]\nshow Player\nshow DesignerCharacter\n");
+            var looks = shown.Split('\n').Where(l => l.Contains("[character ")).Select(l => l.Split(' ')[2]).ToList();
+            Assert.Equal(2, looks.Count);
+            Assert.Equal(looks[0], looks[1]);
+        }
+
+        [Fact]
         public void ClickingTheFloorWalksThereAndHoldingSteers()
         {
             Enter();
