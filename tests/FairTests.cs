@@ -244,7 +244,7 @@ namespace Tests
         public void ScheduledAnnouncementsPlayAndInfoStandsSwitchOnTime()
         {
             var now = DateTime.Now;
-            var next = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddMinutes(1);
+            var next = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).AddMinutes((now.Second > 56) ? 2 : 1);
             var file = TempFile("events.json", Events(next, new[] { next.AddMinutes(-5), next }));
             Enter(() => SceneKit.Set(Get<FairEventSystem>("FairEventSystem"), "EventsJSONURL", file));
             Assert.Contains("Bühne am Vormittag", Stage());
@@ -259,12 +259,12 @@ namespace Tests
         public void ScheduleStartsOnTheLatestDueContentAndSkipsPastAnnouncements()
         {
             var now = DateTime.Now.AddMinutes(-2);
-            var file = TempFile("events.json", Events(now, new[] { now.AddHours(-3), now.AddHours(2), now.AddHours(-1), now.AddHours(1) }));
+            var file = TempFile("events.json", Events(now, new[] { now.AddHours(1), now.AddHours(-1), now.AddHours(-3), now.AddHours(2) }));
             Enter(() => SceneKit.Set(Get<FairEventSystem>("FairEventSystem"), "EventsJSONURL", file));
             Fresh.Run("wait 1");
             Assert.Equal(0, Playing());
-            // sorted by time, the last one due is the third entry (an hour ago): the morning page
-            Assert.Contains("Bühne am Vormittag", Stage());
+            // sorted by time, the last one due is the second entry (an hour ago): the afternoon page
+            Assert.Contains("Bühne am Nachmittag", Stage());
 
             file = TempFile("events.json", Events(now, new[] { now.AddHours(2) }));
             Enter(() => SceneKit.Set(Get<FairEventSystem>("FairEventSystem"), "EventsJSONURL", file));
