@@ -119,7 +119,7 @@ namespace Host
             var announcer = ScriptableObject.CreateInstance<CALMENO.SimpleAudioClip>().Also(c => { c.name = "Announcer"; c.OutputMixer = new UnityEngine.Audio.AudioMixerGroup(parts.SoundMixer); });
             Set(events, "EventsJSONURL", DataFile("Data/fair/events.json"), "AudioClipSettingsForAnnouncer", announcer,
                 "InfoStands", ArrayFor(events, "InfoStands", Make(Field(typeof(FairEventSystem), "InfoStands").FieldType.GetElementType(),
-                    "Name", "stage", "WorldObject", Holder("InfoStandStage", world, 20, 45))));
+                    "Name", "stage", "WorldObject", Holder("InfoStandStage", world, 15, 14))));
 
             var navPoints = Obj("NavPoints", world).transform;
             var ids = new[] { "zone1", "zone2", "zone3", "zone4", "zone5", "zone6", "fortune", "kiss", "cinema", "stage", "meeting" };
