@@ -351,6 +351,17 @@ namespace Tests
         }
 
         [Fact]
+        public void QuittingAloneInARoomLeavesIt()
+        {
+            Meeting(peers: false);
+            Assert.Contains(VoiceChatRoomData.LocalPlayerPlayfabID, PlayFabServerStandIn.GetValue(Group, "PlayerList"));
+            var group = Group;
+            Fresh.Run("quit");
+            Assert.True(UnityEngine.Hosting.Engine.HasQuit);
+            Assert.Equal("[]", PlayFabServerStandIn.GetValue(group, "PlayerList"));
+        }
+
+        [Fact]
         public void AfterTheMeetingTheTimeOverPopupLeadsBackToTheMenu()
         {
             Meeting(timeLimit: 1810, peers: false);

@@ -653,7 +653,7 @@ namespace VoiceChatRoom
 						// greeting. Only the local player and later joiners walk in and greet.
 						bool speakingJoin = localPlayerIsReturnee && !isLocalPlayer;
 
-						// The Intro and MeetingFinished phases use standing spots; every other
+						// The PreMeeting and MeetingFinished phases use standing spots; every other
 						// phase uses the chair circle. This matches where TransitionToLobby and
 						// TransitionToChairCircle put the existing members.
 						if ((VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreMeeting) || (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.MeetingFinished))

@@ -59,12 +59,14 @@ namespace PlayFab
         /// <summary>Runs the named cloud function as the signed-in player; an unknown function gives an error.</summary>
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {
+            // The server runs the function when the request is sent (a client that quits right after still
+            // reaches it); the answer comes on a later frame.
             var name = request.FunctionName;
-            var parameters = PlayFabServerStandIn.ToParameters(request.FunctionParameter);
+            var loggedIn = IsClientLoggedIn();
+            var result = loggedIn ? PlayFabServerStandIn.Run(PlayFabSettings.staticPlayer.PlayFabId, name, PlayFabServerStandIn.ToParameters(request.FunctionParameter)) : null;
             PlayFabCallbackPump.Add(() =>
             {
-                if (!IsClientLoggedIn()) { errorCallback?.Invoke(PlayFabServerStandIn.NotLoggedIn()); return; }
-                var result = PlayFabServerStandIn.Run(PlayFabSettings.staticPlayer.PlayFabId, name, parameters);
+                if (!loggedIn) { errorCallback?.Invoke(PlayFabServerStandIn.NotLoggedIn()); return; }
                 if (result == null) { errorCallback?.Invoke(new PlayFabError { Error = "CloudScriptNotFound", ErrorMessage = "No cloud function named " + name }); return; }
                 resultCallback?.Invoke(new ExecuteCloudScriptResult { FunctionResult = result });
             });
