@@ -19,7 +19,6 @@ namespace TMPro
         public bool richText { get; set; } = true;
         /// <summary>Parsed from the text on demand (there is no mesh to update).</summary>
         public TMP_TextInfo textInfo => m_TextInfo ??= new TMP_TextInfo(this);
-        public void ForceMeshUpdate() => m_TextInfo = null;
     }
 
     public class TextMeshProUGUI : TMP_Text { }
@@ -52,7 +51,6 @@ namespace TMPro
         public TMP_Text textComponent;
         internal string id, text;
         public string GetLinkID() => id ?? "";
-        public string GetLinkText() => text ?? "";
     }
 
     public static class TMP_TextUtilities

@@ -9,19 +9,13 @@ namespace UnityEngine.AI
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
         public bool autoRepath { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
         public bool hasPath { get; private set; }
-        public bool pathPending => false;
-        public bool isOnNavMesh => true;
         public Vector3 velocity { get; private set; }
-        public float remainingDistance => hasPath ? Vector3.Distance(m_Position, m_Destination) : 0f;
 
-        /// <summary>The simulated position; it drives the transform while updatePosition is true.</summary>
-        public Vector3 nextPosition { get => m_Position; set => m_Position = value; }
 
         /// <summary>Turning it back on moves the transform to the simulated position, as documented.</summary>
         public bool updatePosition

@@ -64,8 +64,6 @@ namespace UnityEngine.Playables
         public void Stop() { if (m != null) { m.Playing = false; s_Playing.Remove(m); } }
         public void Destroy() { Stop(); m.Valid = false; foreach (var n in m.Nodes) n.Valid = false; }
 
-        /// <summary>Root playables: here every playable, since the stand-in has no input connections.</summary>
-        public int GetRootPlayableCount() => m.Nodes.Count;
         public Playable GetRootPlayable(int index) => new Playable(new PlayableHandle { m = m.Nodes[index] });
 
         internal PlayableHandle AddNode(AnimationClip clip)
@@ -128,7 +126,6 @@ namespace UnityEngine.Animations
         PlayableHandle m_Source;
 
         public static AnimationPlayableOutput Create(PlayableGraph graph, string name, Animator target) => new AnimationPlayableOutput { m_Target = target };
-        public Animator GetTarget() => m_Target;
         public void SetSourcePlayable<V>(V value) where V : struct, IPlayable => m_Source = value.GetHandle();
     }
 

@@ -63,8 +63,6 @@ namespace UnityEngine
         Action<AsyncOperation> m_Completed;
         public bool isDone { get; private set; }
         public float progress { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed
         {
             add { if (isDone) value(this); else m_Completed += value; }

@@ -29,7 +29,6 @@ namespace UnityEngine.EventSystems
             set { s_Systems.Remove(value); s_Systems.Insert(0, value); }
         }
 
-        public GameObject currentSelectedGameObject => m_Selected ? m_Selected : null;
 
         protected override void OnEnable() { if (!s_Systems.Contains(this)) s_Systems.Add(this); }
         protected override void OnDisable() => s_Systems.Remove(this);

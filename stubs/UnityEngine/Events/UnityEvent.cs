@@ -21,8 +21,6 @@ namespace UnityEngine.Events
         protected Delegate[] Snapshot() => m_Calls.ToArray();
 
         public void RemoveAllListeners() => m_Calls.Clear();
-        /// <summary>Listeners set in the editor; the stand-in has none.</summary>
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]

@@ -45,7 +45,6 @@ namespace UnityEngine.Networking
         /// <summary>The HTTP status; 200 for a file read, 0 when nothing answered, -1 before the end.</summary>
         public long responseCode { get; private set; } = -1;
 
-        public void SetRequestHeader(string name, string value) => m_Headers.Add(new KeyValuePair<string, string>(name, value));
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -12,8 +12,6 @@ namespace UnityEngine
         /// <summary>Viewport rectangle, normalised to the screen.</summary>
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
         public float aspect => pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f;
 
         /// <summary>The first enabled camera tagged "MainCamera", else null.</summary>
@@ -55,8 +53,6 @@ namespace UnityEngine
             return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, z);
         }
 
-        /// <summary>The world point at the pixel (x, y) and the distance z along the camera's forward.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + transform.rotation * ScreenToCamera(position, position.z);
     }
 
     public struct Ray

@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
         public string path => name;
         public int buildIndex => Data?.BuildIndex ?? -1;
         public bool isLoaded => Data != null || m_Handle == Engine.DontDestroyHandle;
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => Data != null || m_Handle == Engine.DontDestroyHandle;
         public GameObject[] GetRootGameObjects() { var h = m_Handle; return Engine.SceneObjects().Where(g => g.m_SceneHandle == h && g.transform.parent == null).ToArray(); }
         public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
@@ -34,23 +33,13 @@ namespace UnityEngine.SceneManagement
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount => Engine.Scenes.Count;
-        public static int sceneCountInBuildSettings => Engine.SceneBuilders.Count;
 
         public static Scene GetActiveScene() => new Scene(Engine.ActiveSceneHandle);
         public static Scene GetSceneAt(int index) => new Scene(Engine.Scenes[index].Handle);
         public static Scene GetSceneByName(string name) => new Scene(Engine.Scenes.FirstOrDefault(s => s.Name == name)?.Handle ?? 0);
         public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(Engine.Scenes.FirstOrDefault(s => s.BuildIndex == buildIndex)?.Handle ?? 0);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            Engine.ActiveSceneHandle = scene.handle;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
 
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(Engine.SceneBuilders[sceneBuildIndex].Key, mode);
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(sceneName, mode);
@@ -62,6 +51,6 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
         internal static void RaiseUnloaded(Scene scene) => sceneUnloaded?.Invoke(scene);
-        internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
+        internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; }
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         [ThreadStatic] static bool _inHandler;
 
-        public static bool isDebugBuild => false;
 
         public static void Log(object message) => Write(LogType.Log, message, "");
         public static void Log(object message, Object context) => Write(LogType.Log, message, "");
@@ -17,9 +16,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, "");
         public static void LogError(object message) => Write(LogType.Error, message, "");
         public static void LogError(object message, Object context) => Write(LogType.Error, message, "");
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), "");
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), "");
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), "");
         /// <summary>Printed with the innermost stack frame, where the exception was thrown.</summary>
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + " " + exception.StackTrace?.Split('\n')[0].Trim(), exception.StackTrace);
         public static void LogException(Exception exception, Object context) => LogException(exception);

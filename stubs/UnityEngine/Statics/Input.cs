@@ -11,26 +11,16 @@ namespace UnityEngine
         static string _typed = "";
 
         public static Vector3 mousePosition { get; private set; }
-        public static Vector2 mouseScrollDelta => new Vector2(0f, GetAxis("Mouse ScrollWheel"));
-        public static string inputString => _typed;
-        public static int touchCount => 0;
-        public static bool anyKey => Held.Count > 0;
-        public static bool anyKeyDown => Down.Count > 0;
 
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
         public static bool GetMouseButton(int button) => Held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => Down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => Up.Contains(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         /// <summary>Host only: moves the mouse (pixels, origin bottom left).</summary>
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
-        /// <summary>Host only: sets an axis ("Mouse X", "Horizontal", ...) until set again or ResetAll.</summary>
-        public static void SetAxis(string axisName, float value) => Axes[axisName] = value;
 
         /// <summary>Host only: holds a mouse button down until ReleaseMouse; GetMouseButtonDown is true during the next frame.</summary>
         public static void PressMouse(int button) { if (Held.Add(KeyCode.Mouse0 + button)) Down.Add(KeyCode.Mouse0 + button); }

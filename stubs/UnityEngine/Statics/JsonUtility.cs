@@ -40,13 +40,6 @@ namespace UnityEngine
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrEmpty(json)) return;
-            try { JsonConvert.PopulateObject(json, objectToOverwrite, Settings); }
-            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
-        }
 
         /// <summary>
         /// Fields only: public ones and [SerializeField] non-public ones; not static, readonly or [NonSerialized], and only of a

@@ -46,8 +46,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Values[key] = value;
         public static void SetString(string key, string value) => Values[key] = value ?? "";
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
 
         /// <summary>Writes the values to the file (the engine also calls this on quit). Does nothing if nothing was loaded.</summary>
         public static void Save()

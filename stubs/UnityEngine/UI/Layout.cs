@@ -14,7 +14,6 @@ namespace UnityEngine.UI
     public class AspectRatioFitter : UIBehaviour
     {
         public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        public AspectMode aspectMode { get; set; } = AspectMode.None;
         public float aspectRatio { get; set; } = 1f;
     }
 }
