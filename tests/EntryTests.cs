@@ -103,6 +103,12 @@ namespace Tests
             Assert.Contains("voll", Result());
             Assert.False(IsSet(VoiceChatStates.JoiningRoom));
             Assert.Equal(1, SceneManager.sceneCount);
+
+            // Without the voice login the voice channel can't be joined after the rules.
+            VivoxVoiceManager.Instance.Logout();
+            Fresh.Run("type InviteCodeInput kiss01", "click EnterButton", "wait 0.3", "click Popup/ButtonArea/AcceptButton", "wait 0.5");
+            Assert.Contains("Der Sprachchat konnte nicht gestartet werden", Result());
+            Assert.Equal(1, SceneManager.sceneCount);
         }
 
         [Fact]
