@@ -56,7 +56,7 @@ namespace Host
             var canvas = parts.Canvas.transform;
             var controlsObject = Ui("VoiceChatControls", canvas);
             var controls = Wire(Add<VoiceChatControls>(controlsObject, "_theme", parts.Theme, "Clip_PhaseChange", parts.ClickSound,
-                "_portrait", Portrait(parts, "Portrait", controlsObject.transform),
+                "_portrait", Menus.Portrait(parts, "Portrait", controlsObject.transform),
                 "_globalClockHint", Label("GlobalClockHint", controlsObject.transform).gameObject, "UnmuteHint", Label("UnmuteHint", controlsObject.transform).gameObject));
             foreach (var button in controls.GetComponentsInChildren<Button>(true))
                 Add<CALMENO.SimpleAudioButton>(button.gameObject, "ClipOnClick", parts.ClickSound);
@@ -76,7 +76,7 @@ namespace Host
             var entryPrefab = Engine.Prefab("MemberEntry", go =>
             {
                 go.AddComponent<RectTransform>();
-                Wire(Add<VoiceChatRoomMemberEntry>(go, "_portrait", Portrait(parts, "Portrait", go.transform),
+                Wire(Add<VoiceChatRoomMemberEntry>(go, "_portrait", Menus.Portrait(parts, "Portrait", go.transform),
                     "_talkIndicator", Ui("TalkIndicator", go.transform).Also(t => t.AddComponent<Image>().sprite = Sprite("talking")),
                     "_spriteMicOff", Sprite("mic_off"), "_spriteMicOn", Sprite("mic_on"), "_spriteMic", Sprite("mic"),
                     "_spriteSpeakerOn", Sprite("speaker_on"), "_spriteSpeakerOff", Sprite("speaker_off"), "_giveFeedback", Sprite("give_feedback")));
@@ -97,11 +97,5 @@ namespace Host
         }
 
         static Sprite Sprite(string name) => Resources.Load<Sprite>(name);
-
-        static CharacterPortrait Portrait(Menus.Parts parts, string name, Transform parent)
-        {
-            var go = Ui(name, parent);
-            return Menus.WithUvRects(Wire(Add<CharacterPortrait>(go, "_colorTheme", parts.Theme, "_questionMark", Label("QuestionMark", go.transform, "?"))));
-        }
     }
 }

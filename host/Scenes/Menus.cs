@@ -103,11 +103,18 @@ namespace Host
         static Rect[] UvRects() => Enumerable.Range(0, CharacterLook.AMOUNT_OF_HAIRSTYLES + 1).Select(i => new Rect(i * 0.04f, 0, 0.04f, 1)).ToArray();
 
         /// <summary>Fills every Rect[] field (the look icons' texture rects).</summary>
-        public static T WithUvRects<T>(T component) where T : Component
+        static T WithUvRects<T>(T component) where T : Component
         {
             foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(Rect[])))
                 f.SetValue(component, UvRects());
             return component;
+        }
+
+        /// <summary>A look portrait with its images and the question mark of an empty look.</summary>
+        public static CharacterPortrait Portrait(Parts parts, string name, Transform parent)
+        {
+            var go = Ui(name, parent);
+            return WithUvRects(Wire(Add<CharacterPortrait>(go, "_colorTheme", parts.Theme, "_questionMark", Label("QuestionMark", go.transform, "?"))));
         }
 
         static MainMenu.EntryData Entry(MainMenuEntry.EntryType type, string label, Color color) =>
@@ -125,8 +132,7 @@ namespace Host
             }).GetComponent<MainMenuEntry>();
 
             var go = Ui("MainMenu", parts.Canvas.transform);
-            var portraitObject = Ui("Portrait", go.transform);
-            var portrait = WithUvRects(Wire(Add<CharacterPortrait>(portraitObject, "_colorTheme", parts.Theme, "_questionMark", Label("QuestionMark", portraitObject.transform, "?"))));
+            var portrait = Portrait(parts, "Portrait", go.transform);
             var languageButton = SoundButton(parts, "LanguageButton", go.transform);
             var join = MainMenuEntry.EntryType.Join;
             var menu = Add<MainMenu>(go, "_portrait", portrait, "_menuEntryPrefab", entryPrefab, "_cameraRig", parts.CameraRig,

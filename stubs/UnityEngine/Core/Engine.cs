@@ -99,7 +99,9 @@ namespace UnityEngine.Hosting
         {
             Time.Step();
             RunStarts();
-            foreach (var b in LiveBehaviours()) if (b.m_Started && b.isActiveAndEnabled) Call(b, "Update");
+            // Behaviours added during the frame have not started yet, so one list serves the whole frame.
+            var behaviours = LiveBehaviours();
+            foreach (var b in behaviours) if (b.m_Started && b.isActiveAndEnabled) Call(b, "Update");
             foreach (var c in s_Coroutines.ToArray())
             {
                 if (c.m_Done) continue;
@@ -107,9 +109,9 @@ namespace UnityEngine.Hosting
                 if (Ready(c)) Advance(c);
             }
             s_Coroutines.RemoveAll(c => c.m_Done);
-            foreach (var b in LiveBehaviours()) if (b.m_Started && b.isActiveAndEnabled) Call(b, "LateUpdate");
+            foreach (var b in behaviours) if (b.m_Started && b.isActiveAndEnabled) Call(b, "LateUpdate");
             ImGui.Begin();
-            foreach (var b in LiveBehaviours()) if (b.m_Started && b.isActiveAndEnabled) { ImGui.Drawing(b); Call(b, "OnGUI"); }
+            foreach (var b in behaviours) if (b.m_Started && b.isActiveAndEnabled) { ImGui.Drawing(b); Call(b, "OnGUI"); }
             foreach (var t in s_TimedDestroy.ToArray())
                 if (Time.time >= t.at) { s_TimedDestroy.Remove(t); s_PendingDestroy.Add(t.obj); }
             ProcessDestroys();
