@@ -115,6 +115,8 @@ namespace Tests
         public void DecliningTheRulesGoesBackToTheMenu()
         {
             StartAndJoin();
+            Fresh.Run("click EnterButton", "wait 0.3");
+            Assert.Contains("Dieser Raumcode ist ungültig", Result());
             Fresh.Run("type InviteCodeInput kiss01", "click EnterButton", "wait 0.5");
             Assert.True(IsSet(VoiceChatStates.Introduction));
             Assert.Contains("Gruppenregeln", Fresh.Run("show Popup"));

@@ -153,15 +153,15 @@ namespace Tests
         {
             Enter();
             var spawner = Get<FairBoothSpawner>("BoothCafe");
-            spawner.Initialize("{\"BoothTitle\":\"Neu\",\"BoothTypeID\":1,\"BoothColorID\":1,\"BoothLogoURL\":\"Data/fair/none.png\",\"BoothInfoJson\":\"fair/info_cafe.json\"," +
+            spawner.Initialize("{\"BoothTitle\":\"Neu\",\"BoothTypeID\":8,\"BoothColorID\":15,\"BoothLogoURL\":\"Data/fair/none.png\",\"BoothInfoJson\":\"fair/info_cafe.json\"," +
                 "\"BoothStaff1Look\":\"\",\"BoothStaff2Look\":\"" + Look + "\",\"StaffComments\":[{\"StaffID\":1,\"Text\":\"Zwei\",\"AudioURL\":\"\"}]}");
             Fresh.Run("wait 0.1");
-            var shown = Fresh.Run("show BoothCafe/BoothModel1(Clone)");
+            var shown = Fresh.Run("show BoothCafe/BoothModel8(Clone)");
             Assert.Contains("Logo: <texture missingImage>", shown);
             Assert.DoesNotContain("Staff1", shown);
-            Fresh.Run("click BoothCafe/BoothModel1(Clone)/Staff2", "wait 0.6");
-            Assert.Contains("Text: \"Zwei\"", Fresh.Run("show BoothCafe/BoothModel1(Clone)/Staff2"));
-            Assert.Contains("ID=info_cafe", Fresh.Run("click BoothCafe/BoothModel1(Clone)/InfoHolder"));
+            Fresh.Run("click BoothCafe/BoothModel8(Clone)/Staff2", "wait 0.6");
+            Assert.Contains("Text: \"Zwei\"", Fresh.Run("show BoothCafe/BoothModel8(Clone)/Staff2"));
+            Assert.Contains("ID=info_cafe", Fresh.Run("click BoothCafe/BoothModel8(Clone)/InfoHolder"));
             Assert.False(Get<MeshRenderer>("BoothCafe").enabled);
         }
 
@@ -287,7 +287,9 @@ namespace Tests
             Assert.False(IsSet(Options));
             Fresh.Run("click OptionsButton");
             Assert.True(IsSet(Options));
-            Assert.Contains("BackToMenuButton: [button]", Fresh.Run("show OptionsPanel"));
+            var options = Fresh.Run("show OptionsPanel");
+            Assert.Contains("BackToMenuButton: [button]", options);
+            Assert.Contains("AudioOutputDropdown: [dropdown \"Speakers\" 0/2]", options);
             Fresh.Run("slide SliderMusic 0.5", "click CloseOptionsButton");
             Assert.False(IsSet(Options));
             Assert.Equal(0.5f, PlayerPrefs.GetFloat("MusicVolume"));

@@ -55,7 +55,7 @@ namespace Tests
         static string Shown(Character character) =>
             Fresh.Run("show " + Player.PathOf(character.gameObject)).Split('\n').First(l => l.Contains("[character ")).Trim();
 
-        static string Info() => Fresh.Run("show VoiceChatRoomInfoVisualizer/InfoText");
+        static string Info() => Fresh.Run("show VoiceChatRoomInfoVisualizer/InfoAreaUI/InfoText");
 
         [Fact]
         public void MembersAreListedWithTheirAvatarsLooksAndTalking()
@@ -256,7 +256,7 @@ namespace Tests
         {
             Meeting(startTime: 60);
             var me = Avatar(VoiceChatRoomData.LocalPlayerPlayfabID);
-            Fresh.Run($"click {Controls}EmoteButton_More", $"click {Controls}EmoteButton_Wave", $"click {Controls}EmoteButton_Applaud", "wait 0.1");
+            Fresh.Run($"click {Controls}EmotionArea/EmoteButton_More", $"click {Controls}EmotionArea/EmoteButton_Wave", $"click {Controls}EmotionArea/EmoteButton_Applaud", "wait 0.1");
             Assert.Single(VivoxStandIn.SentMessages, m => m == "31" || m == "32");
             Assert.EndsWith("Waving]", Shown(me));
 

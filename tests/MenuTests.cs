@@ -36,6 +36,7 @@ namespace Tests
             Assert.Contains($"{Join}: [button] (disabled)", shown);
             Assert.Contains("Erstelle zuerst deinen Avatar!", shown);
             Assert.True(IsSet(VoiceChatStates.Mainmenu));
+            Assert.DoesNotContain("VoiceChatRoomInfoVisualizer", Fresh.Run("show"));
 
             StartWithProfile("Anna", Look);
             shown = Fresh.Run("show MainMenu");
@@ -77,6 +78,7 @@ namespace Tests
             Assert.Equal(0, PlayerPrefs.GetInt("Fullscreen", 1));
             Fresh.Run("click FullscreenButton");
             Assert.True(Screen.fullScreen);
+            Assert.Equal(1920, Screen.width);
             Assert.Equal(1, PlayerPrefs.GetInt("Fullscreen", 0));
 
             var opened = Fresh.Run("click Button_link_kiss", "click Button_link_valrodex", "click Button_link_cc", "click CreateMeetingButton");
@@ -148,7 +150,7 @@ namespace Tests
             Assert.Contains("PlayerID: \"Noch keine ID\"", shown);
 
             Fresh.Run("slide SliderMusic 0.5", "slide SliderSound 0", "pick AudioInputDropdown 1", "pick AudioOutputDropdown 1",
-                "click ToggleCategory_Graphics", "click ToggleHalfRes", "pick ResolutionDropdown 1", "click ToggleWindowed", "click CloseOptionsButton");
+                "click ToggleCategory_Graphics", "click ToggleHalfRes", "pick ResolutionDropdown 2", "click ToggleWindowed", "click CloseOptionsButton");
             Assert.False(IsSet(VoiceChatStates.Options));
             Assert.Equal(1600, Screen.width);
             Assert.False(Screen.fullScreen);
@@ -175,6 +177,7 @@ namespace Tests
             Fresh.Run("wait 0.1", $"click {Help}", "wait 0.2");
             Assert.True(IsSet(VoiceChatStates.Help));
             Assert.Contains("Headline: \"Hilfe\"", Fresh.Run("show HelpPanel"));
+            Assert.Contains("OpenURL: mailto:hilfe@example.org", Fresh.Run("click HelpPanel/InfoPage/Content/Text"));
             Fresh.Run("click HelpPanel/InfoPage/CloseButton");
             Assert.False(IsSet(VoiceChatStates.Help));
             Assert.Equal("", Fresh.Run("show HelpPanel").Trim());

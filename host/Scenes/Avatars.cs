@@ -26,7 +26,7 @@ namespace Host
             theme.Green = Color.green;
             theme.Red = Color.red;
             theme.Yellow = Color.yellow;
-            theme.BoothColors = Palette(8, 0.7f);
+            theme.BoothColors = Palette(16, 0.7f);
             theme.ClothingColors = Palette(CharacterLook.AMOUNT_OF_CLOTHESTONES, 0.5f).Select(c => new ColorTheme.ColorDouble { Color1 = c, Color2 = c * 0.8f }).ToArray();
             theme.GlassesColors = Palette(CharacterLook.AMOUNT_OF_GLASSESTONES, 0.2f);
             theme.SkinTones = Palette(CharacterLook.AMOUNT_OF_SKINTONES, 0.6f);

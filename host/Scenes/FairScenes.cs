@@ -52,7 +52,8 @@ namespace Host
                 "_colorTheme", parts.Theme);
         }).GetComponent<FairBooth>();
 
-        public static FairBooth[] BoothModels(Menus.Parts parts) => new[] { BoothModel(1, parts), BoothModel(2, parts) };
+        /// <summary>The booth models of BoothTypeID 1 to 9.</summary>
+        public static FairBooth[] BoothModels(Menus.Parts parts) => Enumerable.Range(1, 9).Select(type => BoothModel(type, parts)).ToArray();
 
         public static FairBoothSpawner BoothSpawner(string name, Transform parent, float x, float z, FairBooth[] models, string file = null)
         {
@@ -126,6 +127,7 @@ namespace Host
             for (int i = 0; i < ids.Length; i++)
                 At(ids[i], navPoints, i < 6 ? i * 16 - 40 : i * 14 - 110, i < 6 ? 32 : 60).AddComponent<NavPoint>().NavPointID = ids[i];
             Obj("WorldInteractionManager").AddComponent<WorldInteractionManager>();
+            Obj("VivoxVoiceManager").AddComponent<VivoxVoiceManager>();
 
             Menus.InfoPage(parts.Canvas.transform).name = "WorldInfoPage";
             Menus.MainMenu(parts, MenuType.Fair, Menus.PrivacyNotice(parts));
@@ -137,8 +139,8 @@ namespace Host
             var controls = Ui("FairControls", parts.Canvas.transform);
             controls.transform.localPosition = new Vector3(860, 480);
             var controlUi = Ui("FairControlUI", controls.transform, false);
-            Wire(Add<FairControlUI>(controlUi, "_optionsButton", Menus.SoundButton(parts, "OptionsButton", controlUi.transform),
-                "_mapButton", Menus.SoundButton(parts, "MapButton", controlUi.transform)));
+            Add<FairControlUI>(controlUi, "_optionsButton", Menus.SoundButton(parts, "OptionsButton", controlUi.transform),
+                "_mapButton", Menus.SoundButton(parts, "MapButton", controlUi.transform));
             Add<StateBasedActivation>(controls, "_gameobjectToActivate", controlUi, "_activateIfALLOfTheseStatesAreSET", new[] { VoiceChatStates.InGame });
             var map = Ui("FairMapUI", parts.Canvas.transform);
             Wire(Add<FairMapUI>(map, "_closeMapButton", Menus.SoundButton(parts, "CloseMapButton", map.transform)));

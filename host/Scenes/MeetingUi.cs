@@ -55,9 +55,13 @@ namespace Host
         {
             var canvas = parts.Canvas.transform;
             var controlsObject = Ui("VoiceChatControls", canvas);
-            var controls = Wire(Add<VoiceChatControls>(controlsObject, "_theme", parts.Theme, "Clip_PhaseChange", parts.ClickSound,
-                "_portrait", Menus.Portrait(parts, "Portrait", controlsObject.transform),
-                "_globalClockHint", Label("GlobalClockHint", controlsObject.transform).gameObject, "UnmuteHint", Label("UnmuteHint", controlsObject.transform).gameObject));
+            var emotionArea = Ui("EmotionArea", controlsObject.transform);
+            var clockButton = Button("GlobalClockButton", controlsObject.transform);
+            var controls = Add<VoiceChatControls>(controlsObject, "_theme", parts.Theme, "Clip_PhaseChange", parts.ClickSound,
+                "_portrait", Menus.Portrait(parts, "Portrait", controlsObject.transform), "_emotionArea", emotionArea,
+                "_globalClockButton", clockButton, "_globalClockText", Label("GlobalClockText", clockButton.transform),
+                "_globalClockHint", Label("GlobalClockHint", controlsObject.transform).gameObject, "UnmuteHint", Label("UnmuteHint", controlsObject.transform).gameObject);
+            Wire(Wire(controls, emotionArea.transform, field => field.StartsWith("_emote") || field == "_moreEmotes"));
             foreach (var button in controls.GetComponentsInChildren<Button>(true))
                 Add<CALMENO.SimpleAudioButton>(button.gameObject, "ClipOnClick", parts.ClickSound);
 
@@ -70,14 +74,22 @@ namespace Host
 
             Add<VoiceChatRoomVisualizer>(Obj("VoiceChatRoomVisualizer"), "_voiceChatControls", controls, "_popup", popup,
                 "_voiceChatRoomMemberPrefab", memberPrefab, "_mixerMusic", parts.MusicMixer, "_mixerSound", parts.SoundMixer);
-            Wire(Add<VoiceChatRoomInfoVisualizer>(Ui("VoiceChatRoomInfoVisualizer", canvas), "Clip_PhaseChange", parts.ClickSound));
+            var infoObject = Ui("VoiceChatRoomInfoVisualizer", canvas);
+            var infoArea = Ui("InfoAreaUI", infoObject.transform);
+            var clock = Ui("Clock", infoArea.transform);
+            var enoughSaid = Ui("EnoughSaidArea", infoArea.transform);
+            var info = Add<VoiceChatRoomInfoVisualizer>(infoObject, "Clip_PhaseChange", parts.ClickSound,
+                "_infoAreaUI", infoArea, "_clock", clock, "_clockText", Label("ClockText", clock.transform), "EnoughSaidArea", enoughSaid);
+            Wire(Wire(info, enoughSaid.transform, field => field.StartsWith("EnoughSaid")), infoArea.transform);
             Obj("WorldInteractionManager").AddComponent<WorldInteractionManager>();
 
             var entryPrefab = Engine.Prefab("MemberEntry", go =>
             {
                 go.AddComponent<RectTransform>();
+                var banner = Ui("StateBanner", go.transform);
                 Wire(Add<VoiceChatRoomMemberEntry>(go, "_portrait", Menus.Portrait(parts, "Portrait", go.transform),
                     "_talkIndicator", Ui("TalkIndicator", go.transform).Also(t => t.AddComponent<Image>().sprite = Sprite("talking")),
+                    "_stateBanner", banner, "_stateBannerIcon", Ui("StateBannerIcon", banner.transform).AddComponent<Image>(),
                     "_spriteMicOff", Sprite("mic_off"), "_spriteMicOn", Sprite("mic_on"), "_spriteMic", Sprite("mic"),
                     "_spriteSpeakerOn", Sprite("speaker_on"), "_spriteSpeakerOff", Sprite("speaker_off"), "_giveFeedback", Sprite("give_feedback")));
             }).GetComponent<VoiceChatRoomMemberEntry>();

@@ -201,7 +201,7 @@ namespace Host
                 return Add<DynamicInformation_Image>(image, "_image", image.AddComponent<RawImage>(), "_layoutElement", image.AddComponent<LayoutElement>(), "ImageID", i);
             }).ToArray();
             var page = Add<DynamicInformation_Page>(go, "_content", content.transform, "_images", images, "_linkPrefab", linkPrefab,
-                "_headline", Label("Headline", content.transform), "_text", Label("Text", content.transform).Also(l => l.gameObject.AddComponent<OpenHyperlink>()));
+                "_headline", Label("Headline", content.transform), "_text", Label("Text", content.transform).Also(l => l.gameObject.AddComponent<OpenHyperlink>()).Also(l => l.rectTransform.sizeDelta = new Vector2(800, 600)));
             return Wire(page);
         }
 
@@ -230,7 +230,8 @@ namespace Host
             Add<PopupBackgroundDarken>(darken, "_darkenBackground", Ui("DarkenBackground", darken.transform).Also(g => g.AddComponent<Image>()));
             var letterbox = Ui("LetterboxBars", parts.Canvas.transform);
             var bars = Ui("Bars", letterbox.transform);
-            Add<LetterboxBars>(letterbox, "_bars", bars, "_barImages", new[] { Ui("Top", bars.transform).AddComponent<Image>(), Ui("Bottom", bars.transform).AddComponent<Image>() });
+            Image Bar(string name) => Ui(name, bars.transform).AddComponent<Image>().Also(i => i.sprite = Resources.Load<Sprite>("letterbox"));
+            Add<LetterboxBars>(letterbox, "_bars", bars, "_barImages", new[] { Bar("Top"), Bar("Bottom") });
         }
 
         /// <summary>The designer: data entry, code and design panels, the designer controls with their part and colour toggles, and a Character.</summary>

@@ -304,9 +304,11 @@ namespace UnityEngine.Hosting
             }
         }
 
-        /// <summary>Runs a coroutine to its next yield; a yielded IEnumerator runs nested at once.</summary>
+        /// <summary>Runs a coroutine to its next yield; a yielded IEnumerator runs nested at once, and one that ends
+        /// without yielding resumes its caller on a later frame.</summary>
         static void Advance(Coroutine c)
         {
+            IEnumerator fresh = null;
             while (!c.m_Done)
             {
                 var top = c.m_Stack.Peek();
@@ -318,10 +320,11 @@ namespace UnityEngine.Hosting
                 {
                     c.m_Stack.Pop();
                     if (c.m_Stack.Count == 0) c.m_Done = true;
+                    else if (top == fresh) { c.m_Waiting = null; c.m_YieldFrame = Time.frameCount; return; }
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator nested) { c.m_Stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { c.m_Stack.Push(fresh = nested); continue; }
                 c.m_Waiting = y;
                 c.m_YieldFrame = Time.frameCount;
                 if (y is WaitForSeconds w) c.m_ResumeAt = Time.time + w.m_Seconds;

@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        static readonly Resolution[] Supported = { Res(1280, 720), Res(1600, 900), Res(1920, 1080), Res(2560, 1440), Res(3840, 2160) };
+        static readonly Resolution[] Supported = { Res(1280, 720), Res(1280, 1024), Res(1600, 900), Res(1920, 1080), Res(2560, 1440), Res(3840, 2160) };
         static Resolution Res(int w, int h) => new Resolution { width = w, height = h, refreshRate = 60 };
 
         public static int width { get; private set; } = 1920;
@@ -28,8 +28,8 @@ namespace UnityEngine
         public static void ResetAll() => SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
 
         public static Resolution[] resolutions => (Resolution[])Supported.Clone();
-        // As documented: in window mode this is the desktop's resolution.
-        public static Resolution currentResolution => fullScreen ? Res(width, height) : Res(1920, 1080);
+        // As documented: unless the game runs in exclusive fullscreen, this is the display's resolution.
+        public static Resolution currentResolution => fullScreenMode == FullScreenMode.ExclusiveFullScreen ? Res(width, height) : Res(1920, 1080);
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
         {
