@@ -95,8 +95,10 @@ namespace Host
         }
 
         /// <summary>
-        /// peer join ID NAME | leave ID | say ID TEXT | speak ID on|off: the other members of the meeting. A joining
-        /// peer's own client signs in, registers in the local player's room and joins its voice channel.
+        /// peer join ID NAME | leave ID | say ID TEXT | speak ID on|off | call ID FUNCTION [NAME=VALUE ...]: the other
+        /// members of the meeting. A joining peer's own client signs in, registers in the local player's room and joins
+        /// its voice channel; a calling one runs the cloud function for the local player's room, prints its result code
+        /// and sends what the game's client sends after it: the new room state ('1') or the ready list ('6').
         /// </summary>
         static void Peer(string rest)
         {
@@ -116,6 +118,17 @@ namespace Host
                 case "leave": done = VivoxStandIn.Leave(id); break;
                 case "say": done = VivoxStandIn.Say(id, arg); break;
                 case "speak": done = VivoxStandIn.Speak(id, arg == "on"); break;
+                case "call":
+                    var values = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    var parameters = new Dictionary<string, string> { [PlayFabServerStandIn.GroupParameter(values[0])] = VoiceChatRoomData.PlayfabSharedGroupID };
+                    foreach (var pair in values.Skip(1).Select(v => v.Split('=', 2))) parameters[pair[0]] = pair.Length > 1 ? pair[1] : "";
+                    var result = PlayFabServerStandIn.CallAs(words[1], values[0], parameters);
+                    done = result != null;
+                    if (!done) break;
+                    Console.WriteLine($"{values[0]}: result {result["result"]}");
+                    if (result.TryGetValue("currentRoomState", out var state)) done = VivoxStandIn.Say(id, "1" + state);
+                    if (result.TryGetValue("playerReadyList", out var ready)) done = VivoxStandIn.Say(id, "6" + ready);
+                    break;
                 default: throw new ArgumentException($"Unknown peer line '{words[0]}'.");
             }
             if (!done) Console.WriteLine($"Peer {words[1]} can't {words[0]} now.");

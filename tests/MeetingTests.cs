@@ -24,21 +24,16 @@ namespace Tests
         static bool IsSet(VoiceChatStates state) => MultiStateMachine<VoiceChatStates>.IsStateSet(state);
         static RoomState State => VoiceChatRoomData.CurrentRoomState;
 
-        /// <summary>A peer's own client calls a cloud function and tells the others the new room state.</summary>
-        static void Act(string peer, string function, object parameters = null)
-        {
-            var result = PlayFabServerStandIn.CallAs(peer, function, parameters ?? new { groupID = Group });
-            if (result != null && result.TryGetValue("currentRoomState", out var state)) VivoxStandIn.Say(Id(peer), "1" + state);
-            Fresh.Run("wait 0.2");
-        }
+        /// <summary>A peer's own client calls a cloud function and tells the others what came of it (the host's peer call).</summary>
+        static void Act(string peer, string function, string values = "") => Fresh.Run($"peer call {peer} {function} {values}", "wait 0.2");
 
         /// <summary>The meeting starts (by default) a second after entering; settings of the room group can be changed first.</summary>
-        static void Meeting(string code = "KISS01", string rounds = "111", int timeLimit = 3600, string imageURL = "", bool peers = true, uint startTime = 3)
+        static void Meeting(string code = "KISS01", string rounds = null, int timeLimit = 3600, string imageURL = "", bool peers = true, uint startTime = 3)
         {
             EntryTests.StartAndJoin();
             var group = PlayFabServerStandIn.GroupOfInviteCode(code);
             PlayFabServerStandIn.SetValue(group, "CurrentRoomState", JsonUtility.ToJson(new RoomState { Phase = RoomPhase.PreMeeting, StartTime = startTime }));
-            PlayFabServerStandIn.SetValue(group, "RoundsSetting", rounds);
+            if (rounds != null) PlayFabServerStandIn.SetValue(group, "RoundsSetting", rounds);
             PlayFabServerStandIn.SetValue(group, "TimeLimit", timeLimit.ToString());
             PlayFabServerStandIn.SetValue(group, "ImageURL", imageURL);
             Fresh.Run($"type InviteCodeInput {code}", "click EnterButton", "wait 0.5", "click Popup/ButtonArea/AcceptButton", "wait 1");
@@ -233,6 +228,35 @@ namespace Tests
         }
 
         [Fact]
+        public void ALeaverHandsOnTheMicrophoneOrTheFeedback()
+        {
+            Meeting();
+            ToLightningRound();
+            Fresh.Run($"click {Controls}PassMikeButton", "wait 0.2");
+            Act("p1", "acceptMike");
+            Fresh.Run("peer leave p1", "wait 1");
+            Assert.Equal(Id("p2"), State.CurrentPlayer);
+            Assert.Equal(RoomPlayerState.PreTalk, State.CurrentPlayerState);
+
+            Act("p2", "passMike");
+            Fresh.Run("wait 11", $"click {Controls}AcceptMikeButton", "wait 0.2");
+            Act("p2", "wantToGiveFeedback");
+            Fresh.Run($"click {Controls}AcceptFeedbackButton", "wait 0.2", "peer leave p2", "wait 1");
+            Assert.True(IsSet(VoiceChatStates.WaitingForFeedback));
+            Assert.True(string.IsNullOrEmpty(State.CurrentFeedbackPlayer));
+        }
+
+        [Fact]
+        public void WithoutLightningAndFinishingRoundsTheMeetingIsTheExchangeRound()
+        {
+            Meeting("TALK01", peers: false);
+            Fresh.Run("wait 3");
+            Assert.True(IsSet(VoiceChatStates.PreExchange));
+            Fresh.Run("wait 11", $"click {Controls}PassMikeButton", "wait 0.2");
+            Assert.True(IsSet(VoiceChatStates.MeetingOver));
+        }
+
+        [Fact]
         public void InAFreeFlowExchangeAllReadyLetsTheFirstPlayerMoveOn()
         {
             Meeting(rounds: "121");
@@ -242,11 +266,7 @@ namespace Tests
             Fresh.Run("click EnoughSaidToggle", "wait 0.5");
             Assert.Contains(VoiceChatRoomData.LocalPlayerPlayfabID, PlayFabServerStandIn.GetValue(Group, "PlayerReadyList"));
             Assert.True(IsSet(VoiceChatStates.Exchange));
-            foreach (var peer in new[] { "p1", "p2" })
-            {
-                var result = PlayFabServerStandIn.CallAs(peer, "playerReady", new { groupID = Group, ready = "true" });
-                VivoxStandIn.Say(Id(peer), "6" + result["playerReadyList"]);
-            }
+            foreach (var peer in new[] { "p1", "p2" }) Act(peer, "playerReady", "ready=true");
             Fresh.Run("wait 1");
             Assert.True(IsSet(VoiceChatStates.PreFinishing));
         }

@@ -17,7 +17,7 @@ namespace PlayFab
     public static class PlayFabServerStandIn
     {
         // Phases and player states as the game's RoomPhase and RoomPlayerState number them.
-        const int PreLightningRound = 1, LightningRound = 2, ExchangeRound = 4, PreFinishingRound = 5, FinishingRound = 6, MeetingFinished = 7;
+        const int PreLightningRound = 1, LightningRound = 2, PreExchangeRound = 3, ExchangeRound = 4, PreFinishingRound = 5, FinishingRound = 6, MeetingFinished = 7;
         const int PreTalk = 0, Talking = 1, FeedbackWaiting = 2, FeedbackAllowDisallow = 3, ReceivingFeedback = 4;
 
         /// <summary>The game's RoomState as Unity's JsonUtility writes it (enums as numbers).</summary>
@@ -72,6 +72,9 @@ namespace PlayFab
             s_Accounts.Add(customId);
             return PlayFabIdFor(customId);
         }
+
+        /// <summary>The parameter a function's caller names the shared group by.</summary>
+        public static string GroupParameter(string functionName) => RoomFunctions.GetValueOrDefault(functionName, "groupID");
 
         /// <summary>A peer runs a cloud function now, as its client would; null for an unknown function.</summary>
         public static JsonObject CallAs(string customId, string functionName, object parameters) =>
@@ -164,13 +167,18 @@ namespace PlayFab
                     try { left = JsonConvert.DeserializeObject<string[]>(S("playfabIDs") ?? ""); }
                     catch (JsonException) { left = null; }
                     if (left == null) return R("5");
+                    // a leaver who holds the turn passes it on; one who gives feedback leaves the speaker waiting
+                    bool holds = round && left.Contains(st.CurrentPlayer), gives = round && left.Contains(st.CurrentFeedbackPlayer);
+                    if (holds) PassOn(g, st, list.Skip(list.IndexOf(st.CurrentPlayer) + 1).FirstOrDefault(m => !left.Contains(m)));
+                    else if (gives) { st.CurrentPlayerState = FeedbackWaiting; st.CurrentFeedbackPlayer = ""; }
                     list.RemoveAll(left.Contains);
                     g["PlayerList"] = JsonConvert.SerializeObject(list);
-                    return R("2", "currentRoomState", g["CurrentRoomState"]);
-                case "progressFromPrePhase": // a Pre phase (PreMeeting and Pre*Round are 0, 1, 3, 5) moves on one
+                    if (!holds && !gives) return R("2", "currentRoomState", g["CurrentRoomState"]);
+                    break;
+                case "progressFromPrePhase": // a Pre phase (PreMeeting and Pre*Round are 0, 1, 3, 5) moves on to the next active one or its round
                     if (round || st.Phase >= MeetingFinished) return R("4");
-                    st.Phase++;
-                    if (st.Phase != PreLightningRound) SetTurn(st, list.FirstOrDefault(), PreTalk);
+                    st.Phase = NextPhase(g, st.Phase);
+                    if (st.Phase % 2 == 0) SetTurn(st, list.FirstOrDefault(), PreTalk); // a round (2, 4, 6) starts with the first member
                     break;
                 case "acceptMike":
                     if (!round) return R("4");
@@ -185,9 +193,7 @@ namespace PlayFab
                         result = "6";
                         break;
                     }
-                    var next = list.IndexOf(st.CurrentPlayer) + 1;
-                    if (next < list.Count) SetTurn(st, list[next], PreTalk);
-                    else { st.Phase++; SetTurn(st, "", PreTalk); } // after the finishing round (6) comes MeetingFinished (7)
+                    PassOn(g, st, list.Skip(list.IndexOf(st.CurrentPlayer) + 1).FirstOrDefault());
                     break;
                 case "wantToGiveFeedback":
                     if (!round) return R("4");
@@ -206,7 +212,7 @@ namespace PlayFab
                     break;
                 case "progressFromOpenExchangePhase":
                     if (st.Phase != ExchangeRound) return R("4");
-                    st.Phase = PreFinishingRound;
+                    st.Phase = NextPhase(g, st.Phase);
                     SetTurn(st, "", PreTalk);
                     break;
                 case "progressDirectlyToMeetingFinishedPhase":
@@ -261,6 +267,20 @@ namespace PlayFab
             return r;
         }
 
+        /// <summary>The turn goes to the next member in PreTalk; after the last (null), the phase moves on.</summary>
+        static void PassOn(Dictionary<string, string> g, RoomState st, string next)
+        {
+            if (next != null) SetTurn(st, next, PreTalk);
+            else { st.Phase = NextPhase(g, st.Phase); SetTurn(st, "", PreTalk); } // after the finishing round (6) comes MeetingFinished (7)
+        }
+
+        /// <summary>The phase after this one, past the Pre phase and round of an inactive round.</summary>
+        static int NextPhase(Dictionary<string, string> g, int phase)
+        {
+            if (++phase == PreLightningRound && !Active(g, 0)) phase = PreExchangeRound;
+            return phase == PreFinishingRound && !Active(g, 2) ? MeetingFinished : phase;
+        }
+
         static void SetTurn(RoomState st, string player, int state)
         {
             st.CurrentPlayer = player ?? "";
@@ -285,5 +305,8 @@ namespace PlayFab
 
         /// <summary>RoundsSetting's second character '2' makes the exchange round free-flow (as VoiceChatManager reads it).</summary>
         static bool FreeFlow(Dictionary<string, string> g) => g.TryGetValue("RoundsSetting", out var r) && r != null && r.Length > 1 && r[1] == '2';
+
+        /// <summary>RoundsSetting's first and third characters '1' keep the lightning and finishing rounds (missing: "111", as VoiceChatManager reads it).</summary>
+        static bool Active(Dictionary<string, string> g, int index) => !g.TryGetValue("RoundsSetting", out var r) || r == null || r.Length <= index || r[index] == '1';
     }
 }
