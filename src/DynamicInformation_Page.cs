@@ -9,8 +9,8 @@ using static CALMENO.MultiStateMachine<VoiceChatRoom.VoiceChatStates>;
 
 /// <summary>
 /// An information page built from JSON: a headline, a text, images (each shown in the page's
-/// DynamicInformation_Image with the same ImageID) and links. Closing it hides it, ends the InfoPage
-/// state and raises OnPageClosed.
+/// DynamicInformation_Image with the same ImageID) and links. Closing it (also by ending the InfoPage state)
+/// hides it, ends the InfoPage state and raises OnPageClosed; a file that fails to load leaves the page empty.
 /// </summary>
 public class DynamicInformation_Page : MonoBehaviour
 {
@@ -40,6 +40,13 @@ public class DynamicInformation_Page : MonoBehaviour
     private void Awake()
     {
         _closeButton.onClick.AddListener(Close);
+        // An open page also closes when something else ends the InfoPage state (Escape in the world).
+        AddStatesAction(new[] { VoiceChatRoom.VoiceChatStates.InfoPage }, null, null, null, () => { if (gameObject.activeSelf) Close(); }, this);
+    }
+
+    private void OnDestroy()
+    {
+        RemoveAllStatesActionsWithOwner(this);
     }
 
     /// <summary>
@@ -94,7 +101,10 @@ public class DynamicInformation_Page : MonoBehaviour
         yield return request.SendWebRequest();
 
         if (request.result != UnityWebRequest.Result.Success)
+        {
             Debug.LogError(request.error + " " + url);
+            ShowJsonContent("{}", 0, 0);
+        }
         else
             ShowJsonContent(request.downloadHandler.text, 0, 0);
     }

@@ -41,10 +41,13 @@ public class FairManager : MonoBehaviour
         // resolution.
         urp.renderScale = PlayerPrefs.GetInt("LowQuality", 0) == 1 ? 0.5f : 1f;
 
-        // EnterFair and LeaveFair are tied to the InGame state, and MovePlayer to the Help state.
+        // EnterFair and LeaveFair are tied to the InGame state, MovePlayer to the Help state, and
+        // quitting and the return to the main menu to their states.
         // Registering with this as owner lets OnDestroy remove them all.
         CALMENO.MultiStateMachine<VoiceChatRoom.VoiceChatStates>.AddStatesAction(new[] { VoiceChatRoom.VoiceChatStates.InGame }, null, null, EnterFair, LeaveFair, this);
         CALMENO.MultiStateMachine<VoiceChatRoom.VoiceChatStates>.AddStatesAction(null, new[] { VoiceChatRoom.VoiceChatStates.Help }, null, MovePlayer, null, this);
+        CALMENO.MultiStateMachine<VoiceChatRoom.VoiceChatStates>.AddStatesAction(new[] { VoiceChatRoom.VoiceChatStates.Quit }, null, null, Application.Quit, null, this);
+        CALMENO.MultiStateMachine<VoiceChatRoom.VoiceChatStates>.AddStatesAction(new[] { VoiceChatRoom.VoiceChatStates.ResetToMainmenu }, null, null, ResetToMainmenu, null, this);
 
         // Deferred by one frame so other components can register their state actions before the
         // main menu state is set.
@@ -62,6 +65,12 @@ public class FairManager : MonoBehaviour
 
     void LeaveFair()
     {
+    }
+
+    void ResetToMainmenu()
+    {
+        CALMENO.MultiStateMachine<VoiceChatRoom.VoiceChatStates>.ResetStatesTo(new VoiceChatRoom.VoiceChatStates[] { });
+        UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetSceneAt(0).buildIndex);
     }
 
     void EnterFair()

@@ -33,7 +33,8 @@ namespace Tests
             Assert.Contains($"{StartGame}: [button] (disabled)", Fresh.Run("wait 0.1", "show MainMenu"));
             Assert.True(IsSet(VoiceChatStates.Mainmenu));
 
-            StartWithPrefs(("Name", "Anna"), ("LookDefinition", "1,2,3,4,5,6,7,8,9,10,11,12,13,2,3,1,50,20"));
+            // a new profile designs its avatar first
+            Fresh.Run("click MainMenuEntry(Clone)[1]", "wait 1", "type NameInputField Anna", "click AcceptButton", "wait 0.5");
             var shown = Fresh.Run("show MainMenu");
             Assert.Contains($"{StartGame}/Label: \"Spiel starten\"", shown);
             Assert.Contains("Logo: <sprite logo_adventure>", shown);
@@ -41,6 +42,10 @@ namespace Tests
             Assert.True(IsSet(VoiceChatStates.InGame));
             Assert.False(IsSet(VoiceChatStates.Mainmenu));
             Assert.Equal("", Fresh.Run("show MainMenu").Trim());
+
+            Fresh.Start("adventure");
+            Fresh.Run("wait 0.1", "click MainMenuEntry(Clone)[4]");
+            Assert.True(UnityEngine.Hosting.Engine.HasQuit);
         }
 
         [Fact]

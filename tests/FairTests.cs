@@ -106,8 +106,9 @@ namespace Tests
             Assert.Equal("", Fresh.Run("show FortuneWheel").Trim());
             Assert.Null(Cursor.current);
 
-            Fresh.Run($"click {Kiss}/InfoHolder", "key Escape");
+            Fresh.Run($"click {Kiss}/InfoHolder", "wait 0.1", "key Escape");
             Assert.False(IsSet(InfoPage));
+            Assert.Equal("", Fresh.Run("show WorldInfoPage").Trim());
             Fresh.Run("click OptionsButton", "key Escape");
             Assert.False(IsSet(Options));
         }
@@ -126,6 +127,10 @@ namespace Tests
             Fresh.Run("click WorldInfoPage/CloseButton");
             Assert.False(IsSet(InfoPage));
             Assert.Equal("", Fresh.Run("show WorldInfoPage").Trim());
+
+            // a page whose file fails to load shows nothing of the page before
+            Get<DynamicInformation_Holder>($"{Kiss}/InfoHolder").SetInfoPageJsonFilename("fair/none.json");
+            Assert.DoesNotContain("KISS", Fresh.Run($"click {Kiss}/InfoHolder", "wait 0.1", "show WorldInfoPage"));
         }
 
         [Fact]
@@ -293,6 +298,14 @@ namespace Tests
             Fresh.Run("slide SliderMusic 0.5", "click CloseOptionsButton");
             Assert.False(IsSet(Options));
             Assert.Equal(0.5f, PlayerPrefs.GetFloat("MusicVolume"));
+
+            // back to the main menu, into the fair again, and Exit
+            Fresh.Run("click OptionsButton", "click BackToMenuButton", "wait 0.2");
+            Assert.Equal("Mainmenu", Fresh.Run("states").Trim());
+            Fresh.Run("click MainMenuEntry(Clone)[0]", "click HelpPanel/InfoPage/CloseButton", "wait 0.1");
+            Assert.True(IsSet(InGame));
+            Fresh.Run("click OptionsButton", "click BackToMenuButton", "wait 0.2", "click MainMenuEntry(Clone)[5]");
+            Assert.True(UnityEngine.Hosting.Engine.HasQuit);
         }
     }
 }

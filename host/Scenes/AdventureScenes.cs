@@ -1,4 +1,4 @@
-// The adventure build: TESTER_MainMenu starts the Adventure menu in front of the city (train, bus stop, area
+// The adventure build: TESTER_MainMenu starts the Adventure menu and its avatar designer in front of the city (train, bus stop, area
 // portals, billboards, path followers) and the display and development aids.
 using System.Linq;
 using PathCreation;
@@ -21,6 +21,7 @@ namespace Host
             Obj("DisplayInitializer").AddComponent<DisplayInitializer>();
             var parts = Menus.Common();
             Add<TESTER_MainMenu>(Obj("TESTER_MainMenu"), "_mainMenu", Menus.MainMenu(parts, MenuType.Adventure, null));
+            Menus.Designer(parts, MenuType.Adventure);
             Menus.Options(parts);
             Menus.Help(parts);
             Menus.Backgrounds(parts);

@@ -154,8 +154,9 @@ namespace Host
                 },
                 "_entryData_Adventure", new[]
                 {
-                    Entry(MainMenuEntry.EntryType.StartGame, StrID.Menu_StartGame, parts.Theme.Green), Entry(MainMenuEntry.EntryType.Settings, StrID.Menu_Settings, parts.Theme.LightGrey),
-                    Entry(MainMenuEntry.EntryType.Help, StrID.Menu_Help, parts.Theme.LightGrey), Entry(MainMenuEntry.EntryType.Exit, StrID.Menu_Exit, parts.Theme.Red),
+                    Entry(MainMenuEntry.EntryType.StartGame, StrID.Menu_StartGame, parts.Theme.Green), Entry(MainMenuEntry.EntryType.Designer, StrID.Menu_CharacterDesigner, parts.Theme.Yellow),
+                    Entry(MainMenuEntry.EntryType.Settings, StrID.Menu_Settings, parts.Theme.LightGrey), Entry(MainMenuEntry.EntryType.Help, StrID.Menu_Help, parts.Theme.LightGrey),
+                    Entry(MainMenuEntry.EntryType.Exit, StrID.Menu_Exit, parts.Theme.Red),
                 });
             foreach (var link in new[] { "_fullscreenButton", "_createMeetingButton", "_button_link_kiss", "_button_link_valrodex", "_button_link_cc" })
                 Set(menu, link, SoundButton(parts, char.ToUpper(link.TrimStart('_')[0]) + link.TrimStart('_').Substring(1), go.transform));

@@ -11,6 +11,7 @@ namespace VoiceChatRoom{
         private MainMenu _mainMenu;
         // Use this for initialization
         void Start(){
+            AddStatesAction(new[] { VoiceChatStates.Quit }, null, null, Application.Quit, null, this);
             SetState(VoiceChatStates.Mainmenu);
         }
     }
