@@ -169,7 +169,7 @@ namespace PlayFab
                     if (left == null) return R("5");
                     // a leaver who holds the turn passes it on; one who gives feedback leaves the speaker waiting
                     bool holds = round && left.Contains(st.CurrentPlayer), gives = round && left.Contains(st.CurrentFeedbackPlayer);
-                    if (holds) PassOn(g, st, list.Skip(list.IndexOf(st.CurrentPlayer) + 1).FirstOrDefault(m => !left.Contains(m)));
+                    if (holds) PassOn(g, st, list, left);
                     else if (gives) { st.CurrentPlayerState = FeedbackWaiting; st.CurrentFeedbackPlayer = ""; }
                     list.RemoveAll(left.Contains);
                     g["PlayerList"] = JsonConvert.SerializeObject(list);
@@ -193,7 +193,7 @@ namespace PlayFab
                         result = "6";
                         break;
                     }
-                    PassOn(g, st, list.Skip(list.IndexOf(st.CurrentPlayer) + 1).FirstOrDefault());
+                    PassOn(g, st, list, new string[0]);
                     break;
                 case "wantToGiveFeedback":
                     if (!round) return R("4");
@@ -267,9 +267,10 @@ namespace PlayFab
             return r;
         }
 
-        /// <summary>The turn goes to the next member in PreTalk; after the last (null), the phase moves on.</summary>
-        static void PassOn(Dictionary<string, string> g, RoomState st, string next)
+        /// <summary>The turn goes to the next member after the current one (leavers aside) in PreTalk; after the last, the phase moves on.</summary>
+        static void PassOn(Dictionary<string, string> g, RoomState st, List<string> list, string[] leaving)
         {
+            var next = list.Skip(list.IndexOf(st.CurrentPlayer) + 1).FirstOrDefault(m => !leaving.Contains(m));
             if (next != null) SetTurn(st, next, PreTalk);
             else { st.Phase = NextPhase(g, st.Phase); SetTurn(st, "", PreTalk); } // after the finishing round (6) comes MeetingFinished (7)
         }
@@ -303,10 +304,14 @@ namespace PlayFab
 
         static int Capacity(Dictionary<string, string> g) => int.TryParse(g.GetValueOrDefault("RoomCapacity"), out var c) ? c : int.MaxValue;
 
-        /// <summary>RoundsSetting's second character '2' makes the exchange round free-flow (as VoiceChatManager reads it).</summary>
-        static bool FreeFlow(Dictionary<string, string> g) => g.TryGetValue("RoundsSetting", out var r) && r != null && r.Length > 1 && r[1] == '2';
+        /// <summary>A character of RoundsSetting, as VoiceChatManager reads it: '1' where it is missing ("111").</summary>
+        static char Rounds(Dictionary<string, string> g, int index) =>
+            g.TryGetValue("RoundsSetting", out var r) && r != null && r.Length > index ? r[index] : '1';
 
-        /// <summary>RoundsSetting's first and third characters '1' keep the lightning and finishing rounds (missing: "111", as VoiceChatManager reads it).</summary>
-        static bool Active(Dictionary<string, string> g, int index) => !g.TryGetValue("RoundsSetting", out var r) || r == null || r.Length <= index || r[index] == '1';
+        /// <summary>RoundsSetting's second character '2' makes the exchange round free-flow.</summary>
+        static bool FreeFlow(Dictionary<string, string> g) => Rounds(g, 1) == '2';
+
+        /// <summary>RoundsSetting's first and third characters '1' keep the lightning and finishing rounds.</summary>
+        static bool Active(Dictionary<string, string> g, int index) => Rounds(g, index) == '1';
     }
 }
