@@ -29,6 +29,12 @@ public class AreaPortalController : MonoBehaviour
         {
             if (hit.collider.gameObject.tag == "AreaPortal")
             {
+                // A portal reached straight from another one fades the other back first.
+                if (_areaPortalMaterial != null && _areaPortalGameObject != hit.collider.gameObject)
+                {
+                    _areaPortalMaterial.DOFloat(_initialIntensity, "_Intensity", _mouseOverFadeSpeed);
+                    _areaPortalGameObject.GetComponentInChildren<Canvas>().enabled = false;
+                }
                 // Renderer.material returns a per-renderer instance, so only this portal's glow
                 // changes.
                 _areaPortalMaterial = hit.collider.gameObject.GetComponent<MeshRenderer>().material;

@@ -231,7 +231,7 @@ public class CharacterComment : MonoBehaviour
         Debug.Log("Getting clip " + url);
 
         // The URL is always decoded as MPEG audio.
-        UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(url, AudioType.MPEG);
+        using UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(url, AudioType.MPEG);
         yield return www.SendWebRequest();
 
         if (www.result != UnityWebRequest.Result.Success)
@@ -240,8 +240,9 @@ public class CharacterComment : MonoBehaviour
         }
         else
         {
-            // A new clip replaces the current one only after a successful download. On failure,
-            // the error is only logged.
+            // A new clip replaces (and frees) the current one only after a successful download. On
+            // failure, the error is only logged.
+            Destroy(_audioSource.clip);
             _audioSource.clip = DownloadHandlerAudioClip.GetContent(www);
             _audioSource.Play();
         }

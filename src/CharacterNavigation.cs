@@ -57,6 +57,8 @@ public class CharacterNavigation : MonoBehaviour
         {
             _movementOffsetTween.Kill();
             _movementOffsetTween = null;
+            // The agent takes over from where the tween left the transform.
+            _navMeshAgent.Warp(transform.position);
         }
 
         _navMeshAgent.updatePosition = true;
@@ -72,6 +74,7 @@ public class CharacterNavigation : MonoBehaviour
 
     public void WalkInDirection(Vector3 direction)
     {
+        SwitchToNavMeshBasedMovement();
         _walkingInDirection = true;
         _walkDirection = direction;
     }

@@ -38,6 +38,19 @@ public class CharacterPortrait : MonoBehaviour
         _mouthImage.material = UnityEngine.Object.Instantiate(_mouthImage.material);
     }
 
+    private void OnDestroy()
+    {
+        Destroy(_headImage.material);
+        Destroy(_hairImage.material);
+        Destroy(_beardImage.material);
+        Destroy(_eyebrowsImage.material);
+        Destroy(_featuresImage.material);
+        Destroy(_noseImage.material);
+        Destroy(_glassesImage.material);
+        Destroy(_eyeImage.material);
+        Destroy(_mouthImage.material);
+    }
+
     /// <summary>
     /// Builds a random look and applies it; style values are 1-based indices into the UV arrays,
     /// with 0 meaning "hidden" for parts that may be absent.

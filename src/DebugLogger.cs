@@ -24,18 +24,21 @@ public class DebugLogger : MonoBehaviour
 
     void HandleLog(string logString, string stackTrace, LogType type)
     {
-        // Drops the oldest line before adding, so the queue holds at most maxLines entries; with
-        // 8, the ninth message pushes out the first.
-        if (queue.Count >= maxLines) queue.Dequeue();
-
-        queue.Enqueue(logString);
-
-        System.Text.StringBuilder sb = new System.Text.StringBuilder();
-        foreach (string msg in queue)
+        lock (queue)
         {
-            sb.Append(msg).Append("\n");
+            // Drops the oldest line before adding, so the queue holds at most maxLines entries; with
+            // 8, the ninth message pushes out the first.
+            if (queue.Count >= maxLines) queue.Dequeue();
+
+            queue.Enqueue(logString);
+
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (string msg in queue)
+            {
+                sb.Append(msg).Append("\n");
+            }
+            currentText = sb.ToString();
         }
-        currentText = sb.ToString();
     }
 
     void OnGUI()

@@ -31,6 +31,18 @@ public class PathFollowerPlus : MonoBehaviour
 
   }
 
+  void OnDestroy()
+  {
+    if (PathFollow != null)
+    {
+      PathFollow.pathUpdated -= OnPathFollowChanged;
+    }
+    if (PathTarget != null)
+    {
+      PathTarget.pathUpdated -= OnPathTargetChanged;
+    }
+  }
+
   void Update()
   {
     if (PathFollow != null)

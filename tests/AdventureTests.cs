@@ -76,7 +76,12 @@ namespace Tests
             Assert.Contains("PortalPark: [portal glow 3.00]", shown);
             Assert.Contains("PortalPark/PortalCanvas/Label: \"Park\"", shown);
             Assert.Contains("PortalHarbour: [portal glow 1.00]", shown);
+            shown = Fresh.Run("click PortalHarbour", "wait 0.5", "show City");
+            Assert.Contains("PortalHarbour: [portal glow 3.00]", shown);
+            Assert.Contains("PortalPark: [portal glow 1.00]", shown);
+            Assert.DoesNotContain("\"Park\"", shown);
             shown = Fresh.Run("mouse 0 0", "wait 0.5", "show City");
+            Assert.Contains("PortalHarbour: [portal glow 1.00]", shown);
             Assert.Contains("PortalPark: [portal glow 1.00]", shown);
             Assert.DoesNotContain("\"Park\"", shown);
 

@@ -86,6 +86,14 @@ namespace Tests
             Assert.False(character.IsCurrentlyWalking);
             Assert.True(Vector3.Distance(character.transform.position, new Vector3(-4, 0, 0)) < 0.2f);
             Assert.EndsWith("Sitting]", Fresh.Run("show Character(Clone)").Trim());
+
+            // steering after a tween starts from where the tween ended
+            character.GetComponent<CharacterNavigation>().TweenToPosition(new Vector3(-2, 0, 0), 4f);
+            Fresh.Run("wait 1");
+            character.MoveInDirection(Vector3.forward, CharacterState.Standing, CharacterFacingDirection.DontChange);
+            Fresh.Run("wait 0.5");
+            Assert.Equal(-2f, character.transform.position.x, 2);
+            Assert.True(character.transform.position.z > 0.5f);
         }
 
         [Fact]

@@ -215,6 +215,10 @@ namespace Tests
             var audio = (AudioSource)Private(Get<CharacterComment>("Guide"), "_audioSource");
             Assert.Equal("silence", audio.clip.name);
             Assert.True(audio.isPlaying);
+            var clip = audio.clip;
+            Fresh.Run("click Guide", "wait 0.6");
+            Assert.True(audio.isPlaying);
+            Assert.True(clip == null);
             Fresh.Run("wait 5");
             Assert.Equal("", Fresh.Run("show Guide/CommentCanvas").Trim());
         }

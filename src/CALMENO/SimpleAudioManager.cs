@@ -48,6 +48,8 @@ namespace CALMENO
                     var downloadAudioClip = DownloadHandlerAudioClip.GetContent(www);
                     audioClip.Clips.Add(downloadAudioClip);
                     PlayAudioclipOneshot(audioClip);
+                    // The downloaded clip is freed once it has played.
+                    Destroy(downloadAudioClip, downloadAudioClip.length);
                 }
             }
         }
