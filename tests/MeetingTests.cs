@@ -110,6 +110,15 @@ namespace Tests
             Fresh.Run("wait 30");
             Assert.True(IsSet(VoiceChatStates.MeetingOver));
             Assert.Equal(RoomPhase.MeetingFinished, State.Phase);
+
+            // ending during the exchange round's 10-second popup: the meeting-over popup keeps its own 10 seconds
+            Meeting("TALK01", timeLimit: 1805, peers: false);
+            Fresh.Run("wait 8");
+            Assert.True(IsSet(VoiceChatStates.MeetingOver));
+            Fresh.Run("wait 6");
+            Assert.True(IsSet(VoiceChatStates.Popup));
+            Fresh.Run("wait 4");
+            Assert.False(IsSet(VoiceChatStates.Popup));
         }
 
         [Fact]

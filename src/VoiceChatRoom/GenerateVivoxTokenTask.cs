@@ -61,6 +61,12 @@ namespace VoiceChatRoom {
         {
             //The JSON Data is deserialized in the request result.
             JsonObject resultRealJson = (JsonObject) result.FunctionResult;
+            // A failed or throwing function answers without a result.
+            if (resultRealJson == null)
+            {
+                Result = GenerateVivoxTokenResults.UnknownError;
+                return;
+            }
 
             // A missing "token" leaves Token unchanged, and only "result" decides whether the call
             // succeeded.

@@ -142,7 +142,7 @@ namespace VoiceChatRoom{
 
         private IEnumerator LoadTexture(string fileToLoad)
         {
-            UnityWebRequest wr = UnityWebRequestTexture.GetTexture(fileToLoad);
+            using UnityWebRequest wr = UnityWebRequestTexture.GetTexture(fileToLoad);
             yield return wr.SendWebRequest();
 
             // Check for errors

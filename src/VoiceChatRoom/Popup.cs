@@ -71,6 +71,9 @@ namespace VoiceChatRoom
         public Popup Init()
         {
             SetState(VoiceChatStates.Popup);
+            // The earlier popup's countdown ends here; only a WithTimer of this popup sets one.
+            if (_countdownTimer != null) StopCoroutine(_countdownTimer);
+            _countdownTimer = null;
             _buttonArea.SetActive(false);
             _countdownArea.SetActive(false);
             _hintArea.SetActive(false);
@@ -158,8 +161,8 @@ namespace VoiceChatRoom
         public Popup WithTimer(float timer, Action CallAfterTimer = null)
         {
             _countdownArea.SetActive(true);
-            // Only one timer is kept; calling this again replaces the earlier countdown before it
-            // is started.
+            // Only one timer is kept; calling this again stops and replaces the earlier countdown.
+            if (_countdownTimer != null) StopCoroutine(_countdownTimer);
             _countdownTimer = CountdownTimer(timer, CallAfterTimer);
             _slider.value = 1;
             return this;

@@ -16,8 +16,8 @@ namespace VoiceChatRoom
         void Start()
         {
             Hide();
-            // Each registration hides on clearing its own state, so clearing one state hides the
-            // darkening even if another listed state is still set.
+            // Each registration is separate; Hide keeps the darkening while another listed state is
+            // still set.
             AddStatesAction( new VoiceChatStates[]{VoiceChatStates.Popup}
                 , null, null
                 , () =>{ Show(); }    // all 
@@ -58,7 +58,7 @@ namespace VoiceChatRoom
 
         void Hide()
         {
-            _darkenBackground.SetActive(false);
+            _darkenBackground.SetActive(IsAnyStateSet(VoiceChatStates.Popup, VoiceChatStates.Options, VoiceChatStates.Login, VoiceChatStates.RoomSelection));
         }
     }
 }

@@ -142,7 +142,7 @@ public class RoomSelection : MonoBehaviour
         var enterRoomTask = new EnterRoomTask();
         // The code is upper-cased so that the lookup and the voice channel name match no matter
         // how the user typed it.
-        yield return enterRoomTask.TriggerEnterRoom(InviteCodeInput.text.ToUpper());
+        yield return enterRoomTask.TriggerEnterRoom(InviteCodeInput.text.ToUpperInvariant());
 
         if (enterRoomTask.EnterRoomResult == EnterRoomTask.EnterRoomResults.InviteCodeInvalid)
         {
@@ -165,9 +165,9 @@ public class RoomSelection : MonoBehaviour
         if(enterRoomTask.EnterRoomResult == EnterRoomTask.EnterRoomResults.TooEarly)
         {
             MultiStateMachine<VoiceChatStates>.UnSetState(VoiceChatStates.JoiningRoom);
-            // Example: StartsInSeconds = 90 gives 90 / 60 + 1 = 2 min. The minutes are always
-            // rounded up, so the display never shows 0.
-            EnterRoomResultLabel.text = Localizer.Instance["RoomEnterResult_MeetingNotOpenYet"] + "\n" + Localizer.Instance["Hint_MeetingStartsIn"] + " " + (enterRoomTask.StartsInSeconds / 60 + 1).ToString() + " min";
+            // Example: StartsInSeconds = 90 gives (90 + 59) / 60 = 2 min, and 120 gives 2 min. The
+            // minutes are rounded up, so the display never shows 0.
+            EnterRoomResultLabel.text = Localizer.Instance["RoomEnterResult_MeetingNotOpenYet"] + "\n" + Localizer.Instance["Hint_MeetingStartsIn"] + " " + ((enterRoomTask.StartsInSeconds + 59) / 60).ToString() + " min";
             EnterRoomResultArea.SetActive(true);
             _enterRoomCoroutine = null;
             yield break;
@@ -228,7 +228,7 @@ public class RoomSelection : MonoBehaviour
         var joinChannelTask = new VivoxJoinChannelTask();
         // The voice channel name is the same upper-cased invite code that was used to enter the
         // room.
-        yield return joinChannelTask.JoinChannel(InviteCodeInput.text.ToUpper());
+        yield return joinChannelTask.JoinChannel(InviteCodeInput.text.ToUpperInvariant());
 
         if (joinChannelTask.Result == VivoxJoinChannelTask.TaskResult.Success)
         {
@@ -246,6 +246,7 @@ public class RoomSelection : MonoBehaviour
         if (enterRoomTask.RoomType <= 0 || enterRoomTask.RoomType > (RoomTypeToScene.Length - 1))
         {
             Debug.LogError($"Got invalid RoomType ({enterRoomTask.RoomType}) from enterRoom cloudfunction!");
+            VivoxVoiceManager.Instance.DisconnectAllChannels();
             MultiStateMachine<VoiceChatStates>.UnSetState(VoiceChatStates.JoiningRoom);
             EnterRoomResultLabel.text = Localizer.Instance["RoomEnterResult_ErrorJoiningRoom"];
             EnterRoomResultArea.SetActive(true);
@@ -264,6 +265,7 @@ public class RoomSelection : MonoBehaviour
         string groupId = VoiceChatRoomData.PlayfabSharedGroupID;
         if (String.IsNullOrEmpty(groupId))
         {
+            VivoxVoiceManager.Instance.DisconnectAllChannels();
             MultiStateMachine<VoiceChatStates>.UnSetState(VoiceChatStates.JoiningRoom);
             EnterRoomResultLabel.text = Localizer.Instance["RoomEnterResult_ErrorJoiningRoom"];
             EnterRoomResultArea.SetActive(true);

@@ -67,9 +67,10 @@ namespace VoiceChatRoom
         private void MoveToTriggered(Vector3 position)
         {
             VoiceChatManager.SendMoveToMessage(position);
-            // Resetting to zero makes the next direction change send even if it matches the one
-            // before the move-to.
-            _lastMovingDirection = Vector3.zero;
+            // A vertical direction, which no steering direction comes near, makes the next
+            // direction change send even if it matches the one before the move-to, and lets a
+            // stop through.
+            _lastMovingDirection = Vector3.up;
         }
 
         private void DisableMovement()

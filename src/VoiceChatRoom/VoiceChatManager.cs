@@ -123,6 +123,8 @@ namespace VoiceChatRoom
             vivox.OnParticipantAddedEvent -= VivoxOnOnParticipantAddedEvent;
             vivox.OnParticipantRemovedEvent -= VivoxOnOnParticipantRemovedEvent;
             vivox.OnTextMessageLogReceivedEvent -= VivoxOnOnTextMessageLogReceivedEvent;
+            vivox.AudioInputDevices.AvailableDevices.AfterKeyAdded -= OnVivoxInputDeviceKeyAdded;
+            vivox.AudioOutputDevices.AvailableDevices.AfterKeyAdded -= OnVivoxOutputDeviceKeyAdded;
 
 
 

@@ -59,9 +59,8 @@ namespace VoiceChatRoom
         /// </summary>
         public void UpdateInfo()
         {
-            // Nothing in this method sets this to true, so the mic-off sprite branches below are
-            // never taken.
-            var micIsOff = false;
+            // The mic shows off until the member is found in the transmitting voice session.
+            var micIsOff = true;
             var talkingLevel = 0f;
 
             var vivoxVoiceLogic = VivoxVoiceManager.Instance;

@@ -485,6 +485,7 @@ namespace VoiceChatRoom
 			// camera from being re-sent to the same place.
 			if ((_currentPosition == Positions.ChairCircle)) return;
 			if (VoiceChatRoomData.Settings.Type == (int)RoomType.Lite) return;
+			if (_meetingRoom == null) return;
 
 			_currentPosition = Positions.ChairCircle;
 			_transitionToChairCircleTriggered = false;
