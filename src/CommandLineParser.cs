@@ -39,9 +39,9 @@ public class CommandLineParser : MonoBehaviour
             if (_npc != null)
             {
                 // The same file supplies both the look string and the comment list; if loading
-                // fails GetComments returns null and ToArray throws here.
+                // fails GetComments returns null and the NPC has no comments.
                 _npc.SetLookDefinition(GetLook(args[1].ToString()));
-                _npc.InitCommments(GetComments(args[1].ToString()).ToArray(), null);
+                _npc.InitCommments(GetComments(args[1].ToString())?.ToArray(), null);
             }
         }
     }

@@ -236,7 +236,7 @@ public class FairBooth : MonoBehaviour
 
     IEnumerator LoadLogoTexture(string fileToLoad)
     {
-        UnityWebRequest www = UnityWebRequestTexture.GetTexture(fileToLoad);
+        using UnityWebRequest www = UnityWebRequestTexture.GetTexture(fileToLoad);
         yield return www.SendWebRequest();
 
         if (www.result != UnityWebRequest.Result.Success)

@@ -57,7 +57,9 @@ public class FairBoothSpawner : MonoBehaviour
 
         var staffLooks = new string[] { _boothConfigObject.BoothStaff1Look, _boothConfigObject.BoothStaff2Look };
         
-        // BoothTypeID counts from 1; it selects _boothModelPrefabs[BoothTypeID - 1].
+        // BoothTypeID counts from 1; it selects _boothModelPrefabs[BoothTypeID - 1]. The booth of an
+        // earlier call makes way for it.
+        if (_booth != null) Destroy(_booth.gameObject);
         _booth = Instantiate(_boothModelPrefabs[_boothConfigObject.BoothTypeID - 1], transform);
         _booth.SetInfoHolderData(_boothConfigObject.BoothInfoJson);
         _booth.SetBannerText(_boothConfigObject.BoothTitle);
@@ -113,7 +115,7 @@ public class FairBoothSpawner : MonoBehaviour
     /// </summary>
     IEnumerator LoadLogoTexture(string fileToLoad)
     {
-        UnityWebRequest www = UnityWebRequestTexture.GetTexture(fileToLoad);
+        using UnityWebRequest www = UnityWebRequestTexture.GetTexture(fileToLoad);
         yield return www.SendWebRequest();
 
         if (www.result != UnityWebRequest.Result.Success)

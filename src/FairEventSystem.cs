@@ -60,7 +60,7 @@ public class FairEventSystem : MonoBehaviour
     /// </summary>
     IEnumerator Start()
     {
-        UnityWebRequest www = UnityWebRequest.Get(EventsJSONURL);
+        using UnityWebRequest www = UnityWebRequest.Get(EventsJSONURL);
         yield return www.SendWebRequest();
         if (www.result != UnityWebRequest.Result.Success)
         {
@@ -77,6 +77,7 @@ public class FairEventSystem : MonoBehaviour
             catch (Exception ex)
             {
                 Debug.LogError("FairEventSystem tried to download and deserialize json, but got this exception: " + ex);
+                yield break;
             }
 
             // Announcements whose time has already passed are marked triggered so they do not all
@@ -131,7 +132,7 @@ public class FairEventSystem : MonoBehaviour
         {
             if(InfoStands[i].Name == standType)
             {
-                UnityWebRequest www = UnityWebRequest.Get(content.ContentJSONURL);
+                using UnityWebRequest www = UnityWebRequest.Get(content.ContentJSONURL);
                 yield return www.SendWebRequest();
                 if (www.result != UnityWebRequest.Result.Success)
                 {

@@ -25,8 +25,8 @@ public class FairNPC : MonoBehaviour
     public void Initialize(string _jsonURL)
     {
         _npc.SetLookDefinition(GetLook(_jsonURL));
-        // GetComments returns null on a parse failure, so ToArray would throw here.
-        _npc.InitCommments(GetComments(_jsonURL).ToArray(), _npcConfigFile.name);
+        // GetComments returns null on a parse failure, which leaves the NPC without comments.
+        _npc.InitCommments(GetComments(_jsonURL)?.ToArray(), _npcConfigFile.name);
         _npc.SetScaleY(1.2f);
     }
 

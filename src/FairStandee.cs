@@ -27,6 +27,7 @@ public class FairStandee : MonoBehaviour
     [SerializeField] private string _jsonURL = "";
 
     private IEnumerator _loadingCoroutine;
+    private Texture _loadedLogo;
     private FairStandee_Data _fairStandee_Data;
     private MaterialPropertyBlock _propBlock;
     private Renderer _renderer;
@@ -60,9 +61,9 @@ public class FairStandee : MonoBehaviour
         if (_loadingCoroutine != null)
             StopCoroutine(_loadingCoroutine);
 
-        // Only the logo coroutine is stored in _loadingCoroutine, so this JSON request is not the
-        // one stopped by a later call.
-        StartCoroutine(LoadJsonData(_jsonURL));
+        // The JSON request is stored like the logo's, so a later call stops whichever is running.
+        _loadingCoroutine = LoadJsonData(_jsonURL);
+        StartCoroutine(_loadingCoroutine);
     }
 
     IEnumerator LoadJsonData(string jsonURL)
@@ -80,8 +81,7 @@ public class FairStandee : MonoBehaviour
         {
             var dataAsJson = www.downloadHandler.text;
             _fairStandee_Data = LoadStandeeData(dataAsJson);
-            // A missing LogoURL parses as null, not "", so it still gets past this check.
-            if (_fairStandee_Data.LogoURL != "" )
+            if (!string.IsNullOrEmpty(_fairStandee_Data.LogoURL))
             {
                 _loadingCoroutine = LoadLogoTexture(_fairStandee_Data.LogoURL);
                 StartCoroutine(_loadingCoroutine);
@@ -125,6 +125,9 @@ public class FairStandee : MonoBehaviour
 
     void LoadingLogoComplete(Texture loadedTexture)
     {
+        // The logo of an earlier call is freed.
+        Destroy(_loadedLogo);
+        _loadedLogo = loadedTexture;
         loadedTexture.wrapMode = TextureWrapMode.Repeat;
         loadedTexture.filterMode = FilterMode.Bilinear;
 

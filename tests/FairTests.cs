@@ -162,6 +162,7 @@ namespace Tests
                 "\"BoothStaff1Look\":\"\",\"BoothStaff2Look\":\"" + Look + "\",\"StaffComments\":[{\"StaffID\":1,\"Text\":\"Zwei\",\"AudioURL\":\"\"}]}");
             Fresh.Run("wait 0.1");
             var shown = Fresh.Run("show BoothCafe/BoothModel8(Clone)");
+            Assert.DoesNotContain("BoothModel2", Fresh.Run("show BoothCafe"));
             Assert.Contains("Logo: <texture missingImage>", shown);
             Assert.DoesNotContain("Staff1", shown);
             Fresh.Run("click BoothCafe/BoothModel8(Clone)/Staff2", "wait 0.6");
