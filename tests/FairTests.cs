@@ -262,6 +262,9 @@ namespace Tests
             while (DateTime.Now < next) { System.Threading.Thread.Sleep(100); Fresh.Run(""); }
             Fresh.Run("wait 0.1");
             Assert.Equal(1, Playing());
+            var announcement = UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(a => a.isPlaying).clip;
+            Fresh.Run("wait 1.1");
+            Assert.True(announcement == null);
             Assert.Contains("Bühne am Nachmittag", Stage());
         }
 
