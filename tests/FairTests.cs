@@ -193,6 +193,7 @@ namespace Tests
         [Fact]
         public void NpcsTakeFreeWaitPositionsAndMoveOn()
         {
+            UnityEngine.Random.InitState(1); // the first moves are staggered at random; none falls in the first 0.1 s
             Fresh.Start("fair");
             Fresh.Run("wait 0.1");
             var waits = UnityEngine.Object.FindObjectsOfType<FairNPCWaitPosition>().Select(w => w.transform.position).ToList();
