@@ -28,20 +28,20 @@ public class CommandLineParser : MonoBehaviour
 
             if (_booth != null)
             {
-                _booth.Initialize(LoadBoothJsonContent(args[1].ToString()));
+                _booth.Initialize(LoadBoothJsonContent(args[1]));
             }
 
             if (_standee != null)
             {
-                _standee.Initialize(args[1].ToString());
+                _standee.Initialize(args[1]);
             }
 
             if (_npc != null)
             {
                 // The same file supplies both the look string and the comment list; if loading
                 // fails GetComments returns null and the NPC has no comments.
-                _npc.SetLookDefinition(GetLook(args[1].ToString()));
-                _npc.InitCommments(GetComments(args[1].ToString())?.ToArray(), null);
+                _npc.SetLookDefinition(GetLook(args[1]));
+                _npc.InitCommments(GetComments(args[1])?.ToArray(), null);
             }
         }
     }

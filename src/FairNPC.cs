@@ -20,13 +20,13 @@ public class FairNPC : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite its name, the parameter holds JSON text rather than a URL.
+    /// Takes the NPC's JSON text.
     /// </summary>
-    public void Initialize(string _jsonURL)
+    public void Initialize(string dataAsJson)
     {
-        _npc.SetLookDefinition(GetLook(_jsonURL));
+        _npc.SetLookDefinition(GetLook(dataAsJson));
         // GetComments returns null on a parse failure, which leaves the NPC without comments.
-        _npc.InitCommments(GetComments(_jsonURL)?.ToArray(), _npcConfigFile.name);
+        _npc.InitCommments(GetComments(dataAsJson)?.ToArray(), _npcConfigFile.name);
         _npc.SetScaleY(1.2f);
     }
 
