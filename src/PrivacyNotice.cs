@@ -35,7 +35,7 @@ public class PrivacyNotice : MonoBehaviour
 		_settingsButton.onClick.AddListener(ShowPrivacyPage);
 		_privacyNoticeButton.onClick.AddListener(OpenPrivacyNoticeURL);
 		_garsaVexButton.onClick.AddListener(OpenGarsaVexURL);
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 	}
 
 	private void OpenPrivacyNoticeURL()
@@ -53,7 +53,7 @@ public class PrivacyNotice : MonoBehaviour
 		_settingsButton.onClick.RemoveListener(ShowPrivacyPage);
 		_privacyNoticeButton.onClick.RemoveListener(OpenPrivacyNoticeURL);
 		_garsaVexButton.onClick.RemoveListener(OpenGarsaVexURL);
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	private void OnCloseButtonPressed()
