@@ -184,7 +184,7 @@ namespace VoiceChatRoom
 
 			// Update Timer
 			int secondsPast           = (int) (VoiceChatRoomData.GetCurrentServerTime() - VoiceChatRoomData.CurrentRoomState.StartTime);
-			int secondsRemaining      = (int) VoiceChatRoomData.Settings.TotalMeetingDuration - secondsPast;
+			int secondsRemaining      = VoiceChatRoomData.Settings.TotalMeetingDuration - secondsPast;
 			if (secondsRemaining < (6 * 60))
 			{
 				// This is called every frame, but SetClockState returns early when the state is

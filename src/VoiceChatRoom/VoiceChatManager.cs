@@ -590,7 +590,7 @@ namespace VoiceChatRoom
                     else if (VoiceChatRoomData.AmIFirstPlayer())
                     {
                         int timeElapsedTotal = (int)(VoiceChatRoomData.GetCurrentServerTime() - VoiceChatRoomData.CurrentRoomState.StartTime);
-                        int timeLeft = (int)VoiceChatRoomData.Settings.TotalMeetingDuration - timeElapsedTotal;
+                        int timeLeft = VoiceChatRoomData.Settings.TotalMeetingDuration - timeElapsedTotal;
                         if (timeLeft <= 0)
                         {
                             AdvanceFromExchangePhase();
