@@ -691,7 +691,7 @@ namespace VoiceChatRoom
             if(getRoomSettingsTask.Result == PlayfabGetMultipleSharedGroupDataTask.Results.AllDataRetrievedSuccessfully ||
                getRoomSettingsTask.Result == PlayfabGetMultipleSharedGroupDataTask.Results.NotAllDataRetrieved) 
             {
-                VoiceChatRoomData.Settings.Type = 1;
+                VoiceChatRoomData.Settings.Type = (int)RoomType.MeetingRoomSmall;
                 string roomType;
                 if (getRoomSettingsTask.KeyValues.TryGetValue("RoomType", out roomType) )
                 {

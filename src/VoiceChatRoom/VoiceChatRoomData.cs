@@ -13,7 +13,7 @@ namespace VoiceChatRoom
 		/// <summary>
 		/// Room types 2, 4, 6 and 8 count as big rooms; all others do not.
 		/// </summary>
-		public bool IsBigRoom => Type== 2 || Type == 4 || Type == 8 || Type == 6;
+		public bool IsBigRoom => Type== (int)RoomType.MeetingRoomBig || Type == (int)RoomType.ForestBig || Type == (int)RoomType.CabinBig || Type == (int)RoomType.BeachBig;
 		
 		public int Type;
 		
