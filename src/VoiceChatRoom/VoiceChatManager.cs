@@ -506,9 +506,9 @@ namespace VoiceChatRoom
                     else
                     {
                         int timeoutSeconds = 0;
-                        if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreLightningRound) timeoutSeconds = 10;
-                        if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreExchangeRound) timeoutSeconds = 10;
-                        if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreFinishingRound) timeoutSeconds = 10;
+                        if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreLightningRound) timeoutSeconds = (int)VoiceChatConstants.PreLightningTime;
+                        if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreExchangeRound) timeoutSeconds = (int)VoiceChatConstants.PreExchangeTime;
+                        if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreFinishingRound) timeoutSeconds = (int)VoiceChatConstants.PreFinishingTime;
 
                         timeUp = (long)(VoiceChatRoomData.GetCurrentServerTime() - VoiceChatRoomData.CurrentRoomState.CurrentStartTime) >= timeoutSeconds;
 
@@ -546,19 +546,19 @@ namespace VoiceChatRoom
                         uint timeoutDuration = 0;
                         if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
                         {
-                            timeoutDuration = 30;
+                            timeoutDuration = VoiceChatConstants.MikeAcceptTime;
                         }
                         else if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.FeedbackWaiting)
                         {
-                            timeoutDuration = 10;
+                            timeoutDuration = VoiceChatConstants.FeebackWaitingTime;
                         }
                         else if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.ReceivingFeedback)
                         {
-                            timeoutDuration = 60;
+                            timeoutDuration = VoiceChatConstants.FeedbackReceivingTime;
                         }
                         else if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.LightningRound)
                         {
-                            timeoutDuration = 60;
+                            timeoutDuration = VoiceChatConstants.LightningTalkTime;
                         }
                         else if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.ExchangeRound)
                         {
@@ -566,7 +566,7 @@ namespace VoiceChatRoom
                         }
                         else if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.FinishingRound)
                         {
-                            timeoutDuration = 60;
+                            timeoutDuration = VoiceChatConstants.FinishingTalkTime;
                         }
 
                         if (timeElapsed > timeoutDuration)
@@ -600,7 +600,7 @@ namespace VoiceChatRoom
 
                 case RoomPhase.MeetingFinished:
                     int timeElapsedForever = (int)(VoiceChatRoomData.GetCurrentServerTime() - VoiceChatRoomData.CurrentRoomState.CurrentStartTime);
-                    int timeLeftForever = 900 - timeElapsedForever;
+                    int timeLeftForever = VoiceChatConstants.PostMeetingTime - timeElapsedForever;
                     if (timeLeftForever > 0) _globalTimeOverAlreadySent = false;
                     if (timeLeftForever <= 0 && !_globalTimeOverAlreadySent)
                     {
@@ -741,8 +741,8 @@ namespace VoiceChatRoom
                     int.TryParse(timeLimit, out VoiceChatRoomData.Settings.TotalMeetingDuration);
                 }
 
-                VoiceChatRoomData.Settings.TotalMeetingDuration -= 900;
-                VoiceChatRoomData.Settings.TotalMeetingDuration -= 900;
+                VoiceChatRoomData.Settings.TotalMeetingDuration -= VoiceChatConstants.PreMeetingTime;
+                VoiceChatRoomData.Settings.TotalMeetingDuration -= VoiceChatConstants.PostMeetingTime;
 
                 OnRoomSettingsUpdated?.Invoke(VoiceChatRoomData.Settings);
             }
