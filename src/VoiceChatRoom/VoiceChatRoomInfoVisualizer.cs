@@ -182,21 +182,21 @@ namespace VoiceChatRoom
 						// phase's speaking time below.
 						if(VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
 						{
-							currentTimerForThisUser = 30;
+							currentTimerForThisUser = (int)VoiceChatConstants.MikeAcceptTime;
 						}
 						else if(VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.FeedbackWaiting)
 						{
-							currentTimerForThisUser = 10;
+							currentTimerForThisUser = (int)VoiceChatConstants.FeebackWaitingTime;
 						}
 						else if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.ReceivingFeedback)
 						{
-							currentTimerForThisUser = 60;
+							currentTimerForThisUser = (int)VoiceChatConstants.FeedbackReceivingTime;
 						}
 						else
 						{
-							if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.LightningRound) currentTimerForThisUser = 60;
+							if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.LightningRound) currentTimerForThisUser = (int)VoiceChatConstants.LightningTalkTime;
 							else if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.ExchangeRound) currentTimerForThisUser = (int) (VoiceChatRoomData.Settings.ExchangeSpeakTime * 60f);
-							else if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.FinishingRound) currentTimerForThisUser = 60;
+							else if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.FinishingRound) currentTimerForThisUser = (int)VoiceChatConstants.FinishingTalkTime;
 
 						}
 
@@ -284,7 +284,7 @@ namespace VoiceChatRoom
 					var mtimeInSeconds = (int) (VoiceChatRoomData.GetCurrentServerTime() - VoiceChatRoomData.CurrentRoomState.CurrentStartTime);
 					// After the meeting ends a fixed 900-second (15:00) countdown runs from
 					// CurrentStartTime.
-					var mtimeLeft = 900 - mtimeInSeconds;
+					var mtimeLeft = VoiceChatConstants.PostMeetingTime - mtimeInSeconds;
 					
 					_clockText.text = mtimeLeft.SecondsToClockStringMMSS();
 					

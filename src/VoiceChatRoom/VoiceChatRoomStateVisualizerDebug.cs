@@ -78,11 +78,11 @@ namespace VoiceChatRoom
 
 						int maxCurrentPhaseCountdown = 0;
 						if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.LightningRound)
-							maxCurrentPhaseCountdown = 60;
+							maxCurrentPhaseCountdown = (int)VoiceChatConstants.LightningTalkTime;
 						if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.ExchangeRound)
 							maxCurrentPhaseCountdown = (int)(VoiceChatRoomData.Settings.ExchangeSpeakTime * 60.0f);
 						if (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.FinishingRound)
-							maxCurrentPhaseCountdown = 60;
+							maxCurrentPhaseCountdown = (int)VoiceChatConstants.FinishingTalkTime;
 							
 						int currentTimePassed = (int)(VoiceChatRoomData.GetCurrentServerTime() - VoiceChatRoomData.CurrentRoomState.CurrentStartTime);
 						int remainingTime = maxCurrentPhaseCountdown - currentTimePassed;
@@ -90,7 +90,7 @@ namespace VoiceChatRoom
 						// A Waiting speaker always gets a 30-second window, whatever the phase's
 						// own length.
 						if (VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk)
-							remainingTime = 30 - currentTimePassed;
+							remainingTime = (int)VoiceChatConstants.MikeAcceptTime - currentTimePassed;
 
 						// At zero or below, the turn is treated as over.
 						if (remainingTime > 0)
