@@ -182,7 +182,7 @@ namespace VoiceChatRoom
                     var iAmPreTalking = VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.PreTalk;
                     var nobodyGaveFeedback = VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.FeedbackWaiting;
                     var somebodyWantsFeedback = VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.FeedbackAllowDisallow;
-                    var blablabla = VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.ReceivingFeedback;
+                    var isReceivingFeedback = VoiceChatRoomData.CurrentRoomState.CurrentPlayerState == RoomPlayerState.ReceivingFeedback;
                     // True when the local player is the one giving feedback to the speaker.
                     var myFeedback = VoiceChatRoomData.CurrentRoomState.CurrentFeedbackPlayer == VoiceChatRoomData.LocalPlayerPlayfabID;
 
@@ -201,7 +201,7 @@ namespace VoiceChatRoom
                         {
                             TalkPromptText.text = "Waiting for feedback...";
                         }
-                        else if (somebodyWantsFeedback || blablabla)
+                        else if (somebodyWantsFeedback || isReceivingFeedback)
                         {
                             // If the feedback player is not among the known members, the prompt
                             // leaves out the name.
@@ -240,7 +240,7 @@ namespace VoiceChatRoom
                         {
                             TalkPromptText.text = "Do you want to give feedback?";
                         }
-                        else if (somebodyWantsFeedback || blablabla)
+                        else if (somebodyWantsFeedback || isReceivingFeedback)
                         {
                             if (myFeedback)
                             {
@@ -262,8 +262,8 @@ namespace VoiceChatRoom
 
                     // The speaker can change mute while talking or receiving feedback. The
                     // feedback giver can do so only while feedback is being received.
-                    MuteButton.interactable = (itsMyTurn && (iHaveMike || blablabla) || (myFeedback && blablabla));
-                    UnmuteButton.interactable = (itsMyTurn && (iHaveMike || blablabla) || (myFeedback && blablabla));
+                    MuteButton.interactable = (itsMyTurn && (iHaveMike || isReceivingFeedback) || (myFeedback && isReceivingFeedback));
+                    UnmuteButton.interactable = (itsMyTurn && (iHaveMike || isReceivingFeedback) || (myFeedback && isReceivingFeedback));
                     // In PreTalk anyone may take the microphone, not just the turn holder.
                     AcceptMikeButton.gameObject.SetActive(iAmPreTalking);
                     PassMikeButton.gameObject.SetActive(itsMyTurn && (iHaveMike || iAmPreTalking));
@@ -274,7 +274,7 @@ namespace VoiceChatRoom
                     // passes the microphone on.
                     NoMoreFeedbackButton.gameObject.SetActive(itsMyTurn && (nobodyGaveFeedback || somebodyWantsFeedback));
                     // Either side of the feedback exchange can end it.
-                    EndFeedbackButton.gameObject.SetActive((itsMyTurn || myFeedback) && blablabla);
+                    EndFeedbackButton.gameObject.SetActive((itsMyTurn || myFeedback) && isReceivingFeedback);
                     break;
             }
         }
