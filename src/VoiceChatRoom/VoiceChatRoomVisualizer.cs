@@ -652,14 +652,14 @@ namespace VoiceChatRoom
 					{
 						// A returnee sees everyone already present phase in at their seats with no
 						// greeting. Only the local player and later joiners walk in and greet.
-						bool speakingJoin = localPlayerIsReturnee && !isLocalPlayer;
+						bool silentJoin = localPlayerIsReturnee && !isLocalPlayer;
 
 						// The PreMeeting and MeetingFinished phases use standing spots; every other
 						// phase uses the chair circle. This matches where TransitionToLobby and
 						// TransitionToChairCircle put the existing members.
 						if ((VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.PreMeeting) || (VoiceChatRoomData.CurrentRoomState.Phase == RoomPhase.MeetingFinished))
 						{
-							if (speakingJoin)
+							if (silentJoin)
 							{
 								newRoomMember.PhaseTo(_meetingRoom.StandPositions[posIndex], CharacterState.Waving);
 							}
@@ -670,7 +670,7 @@ namespace VoiceChatRoom
 						}
 						else
 						{
-							if (speakingJoin)
+							if (silentJoin)
 							{
 								newRoomMember.PhaseTo(_meetingRoom.ChairCircle_Positions[posIndex], CharacterState.Sitting);
 							}
@@ -681,7 +681,7 @@ namespace VoiceChatRoom
 						}
 
 						// Avoid when the local player joins, else all users would sign in at one
-						if (!speakingJoin)
+						if (!silentJoin)
 						{
 							newRoomMember.MakeComment(Localizer.Instance["Comment_HalloIchBin"] + newPlayerList[i].DisplayName, 2f);
 						}
