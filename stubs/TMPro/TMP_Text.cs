@@ -28,7 +28,6 @@ namespace TMPro
     public class TMP_TextInfo
     {
         static readonly Regex Link = new Regex("<link=[\"']?([^\"'>]*)[\"']?>(.*?)</link>", RegexOptions.Singleline);
-        static readonly Regex Tag = new Regex("<[^>]*>");
 
         public TMP_Text textComponent;
         public int linkCount;
@@ -40,7 +39,7 @@ namespace TMPro
             var links = new List<TMP_LinkInfo>();
             if (component.richText)
                 foreach (Match m in Link.Matches(component.text))
-                    links.Add(new TMP_LinkInfo { textComponent = component, id = m.Groups[1].Value, text = Tag.Replace(m.Groups[2].Value, "") });
+                    links.Add(new TMP_LinkInfo { textComponent = component, id = m.Groups[1].Value });
             linkInfo = links.ToArray();
             linkCount = linkInfo.Length;
         }
@@ -49,7 +48,7 @@ namespace TMPro
     public struct TMP_LinkInfo
     {
         public TMP_Text textComponent;
-        internal string id, text;
+        internal string id;
         public string GetLinkID() => id ?? "";
     }
 

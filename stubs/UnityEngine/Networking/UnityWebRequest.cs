@@ -4,7 +4,6 @@
 // (isDone, result, the download handler's content, then the operation's Finish) in the first frame's
 // Update after its transfer has ended; never inside SendWebRequest.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -25,7 +24,6 @@ namespace UnityEngine.Networking
 
         static readonly HttpClient s_Http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
-        readonly List<KeyValuePair<string, string>> m_Headers = new List<KeyValuePair<string, string>>();
         readonly CancellationTokenSource m_Abort = new CancellationTokenSource();
         UnityWebRequestAsyncOperation m_Operation;
         internal Task<Response> m_Transfer;
@@ -45,15 +43,13 @@ namespace UnityEngine.Networking
         /// <summary>The HTTP status; 200 for a file read, 0 when nothing answered, -1 before the end.</summary>
         public long responseCode { get; private set; } = -1;
 
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (m_Operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its request parameters cannot be modified");
             m_Operation = new UnityWebRequestAsyncOperation(this);
             string u = url, m = method;
             int t = timeout;
-            var headers = m_Headers.ToArray();
-            m_Transfer = Task.Run(() => Transfer(u, m, headers, t, m_Abort.Token));
+            m_Transfer = Task.Run(() => Transfer(u, m, t, m_Abort.Token));
             WebRequestPump.Add(this);
             return m_Operation;
         }
@@ -91,7 +87,7 @@ namespace UnityEngine.Networking
             public static Response Fail(string error) => new Response { Code = 0, Result = Result.ConnectionError, Error = error };
         }
 
-        static async Task<Response> Transfer(string url, string method, KeyValuePair<string, string>[] headers, int timeout, CancellationToken abort)
+        static async Task<Response> Transfer(string url, string method, int timeout, CancellationToken abort)
         {
             if (string.IsNullOrEmpty(url)) return Response.Fail("Malformed URL");
             string path = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath
@@ -111,7 +107,6 @@ namespace UnityEngine.Networking
             try
             {
                 using var message = new HttpRequestMessage(new HttpMethod(method ?? "GET"), url);
-                foreach (var h in headers) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 using var response = await s_Http.SendAsync(message, cancel.Token).ConfigureAwait(false);
                 var data = await response.Content.ReadAsByteArrayAsync(cancel.Token).ConfigureAwait(false);
                 int code = (int)response.StatusCode;

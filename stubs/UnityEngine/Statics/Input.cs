@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy Input class: keyboard, mouse and axes as fed by the host between frames.
+// Stand-in for the Unity engine's legacy Input class: keyboard and mouse as fed by the host between frames.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         // Mouse buttons are kept as KeyCode.Mouse0 + button, as Unity's GetKey(KeyCode.Mouse0) sees them too.
         static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>(), Down = new HashSet<KeyCode>(), Up = new HashSet<KeyCode>(), Releasing = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
-        static string _typed = "";
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -20,7 +18,6 @@ namespace UnityEngine
 
         /// <summary>Host only: moves the mouse (pixels, origin bottom left).</summary>
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
-
 
         /// <summary>Host only: holds a mouse button down until ReleaseMouse; GetMouseButtonDown is true during the next frame.</summary>
         public static void PressMouse(int button) { if (Held.Add(KeyCode.Mouse0 + button)) Down.Add(KeyCode.Mouse0 + button); }
@@ -34,9 +31,6 @@ namespace UnityEngine
             Held.Add(key);
             Down.Add(key);
             Releasing.Add(key);
-            int c = (int)key;
-            if (key == KeyCode.Return) _typed += "\n";
-            else if (c == 8 || c >= 32 && c < 127) _typed += (char)c;
         }
 
         /// <summary>Host only, called by the engine after each frame: clears the one-frame flags and releases pressed keys.</summary>
@@ -44,7 +38,6 @@ namespace UnityEngine
         {
             Down.Clear();
             Up.Clear();
-            _typed = "";
             foreach (KeyCode key in Releasing)
                 if (Held.Remove(key)) Up.Add(key);
             Releasing.Clear();
@@ -53,8 +46,7 @@ namespace UnityEngine
         /// <summary>Host only: forgets all input state.</summary>
         public static void ResetAll()
         {
-            Held.Clear(); Down.Clear(); Up.Clear(); Releasing.Clear(); Axes.Clear();
-            _typed = "";
+            Held.Clear(); Down.Clear(); Up.Clear(); Releasing.Clear();
             mousePosition = default;
         }
     }
